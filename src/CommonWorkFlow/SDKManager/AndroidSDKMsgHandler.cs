@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+using SimpleJson;
+using UnityEngine;
+
+namespace CommonWorkFlow.SDKManager
+{
+	public class AndroidSDKMsgHandler : MonoBehaviour, IinteractionEntity
+	{
+		public Dictionary<string, Callback<JsonObject>> _funcCollection;
+
+		private void Awake()
+		{
+			init();
+		}
+
+		public void init()
+		{
+			_funcCollection = new Dictionary<string, Callback<JsonObject>>();
+		}
+
+		public void DeployFunc(string Funcname, params object[] args)
+		{
+			InvokeSDKFunc(Funcname, args);
+		}
+
+		public void DeployFunc(string Funcname, Callback<JsonObject> _cb, params object[] args)
+		{
+			InvokeSDKFunc(Funcname, args);
+			DeployReceiveFunc(Funcname, _cb);
+		}
+
+		public void DeployReceiveFunc(string Funcname, Callback<JsonObject> _cb)
+		{
+			if (!_funcCollection.ContainsKey(Funcname))
+			{
+				if (_cb != null)
+				{
+					_funcCollection.Add(Funcname, _cb);
+				}
+				else
+				{
+					Debug.LogError("-------------------  " + Funcname + "  配置方法的回调不能为空 -------------------");
+				}
+			}
+			else
+			{
+				Debug.LogError("-------------------  " + Funcname + "  配置方法已存在 -------------------");
+			}
+		}
+
+		public void InvokeSDKFunc(string Funcname, params object[] args)
+		{
+			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
+			AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("com.f.a.b.c.abc");
+			AndroidJavaObject androidJavaObject = androidJavaClass2.CallStatic<AndroidJavaObject>("aa", new object[1]
+			{
+				@static
+			});
+			androidJavaObject.Call(Funcname, args);
+		}
+
+		public void ReceiveMessage(string json)
+		{
+			JsonObject jsonObject = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(json);
+			string @string = jsonObject.GetString("function");
+			if (_funcCollection.ContainsKey(@string))
+			{
+				if (_funcCollection[@string] != null)
+				{
+					_funcCollection[@string](jsonObject);
+				}
+				else
+				{
+					Debug.LogError("-------------------  该方法的回调 丢失 -------------------");
+				}
+			}
+			else
+			{
+				Debug.LogError("-------------------  没有配置 该方法的回调  " + json + " Funcname " + @string + " _funcCollection " + _funcCollection.Count + " -------------------");
+			}
+		}
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class LoopManager : MonoBehaviour
+{
+	private void Awake()
+	{
+	}
+}
