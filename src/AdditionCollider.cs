@@ -1,11 +1,4 @@
 using UnityEngine;
-public enum PropType
-{
-    addSpeed,
-    speedLow,
-    scattering,
-    Spliting
-}
 public class AdditionCollider : PropBaseCollider
 {
     public PropType propType;
@@ -66,7 +59,7 @@ public class AdditionCollider : PropBaseCollider
         }
         else if (other.name.Equals("MovingCollider"))
         {
-            if (propType == PropType.addSpeed)
+            if (propType == PropType.addheard)
             {
                 SoundManager.Instance.PlayPropHeartAudio();
 

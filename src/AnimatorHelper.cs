@@ -8,13 +8,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-public enum mAnimationStatue
-{
-    PlayForward, //向前播放
-    PlayBack,    //逆向播放
-    Stop,        //停止播放
-}
-
 /// <summary>
 ///  动画帮助类，
 /// 

@@ -54,7 +54,7 @@ public class BarCollider : PropBaseCollider
     {
         for (int i = 0; i < GameController._instance.mapRoot.BaseColliders.Count; i++)
         {
-            if(GameController._instance.mapRoot.BaseColliders[i].colliderType == ColliderType.Chunk&&
+            if(GameController._instance.mapRoot.BaseColliders[i].colliderType == ColliderType.Square&&
                 GameController._instance.mapRoot.BaseColliders[i].gameObject.activeSelf&&
                 !GameController._instance.mapRoot.BaseColliders[i].isDestory)
             {

@@ -99,7 +99,7 @@ public class BaseCollider : MonoBehaviour
     public ColliderType colliderType;
     public virtual void OnRaycast(int atk)
     {
-        if (colliderType == ColliderType.Chunk)
+        if (colliderType == ColliderType.Square)
         {
             Debug.LogError("Work");
         }

@@ -147,7 +147,7 @@ public class MapRoot : MonoBehaviour {
 
     public void PropEnQueue(PropType propType,AdditionCollider collider)
     {
-        if (propType == PropType.AddHeard)
+        if (propType == PropType.addheard)
         {
             propAddtionQueue.Enqueue(collider);
         }

@@ -96,7 +96,7 @@ public class UIMusic : BaseView
         GameController._instance.mLogicScheduler.Schedule(() =>
         {
             SoundManager.Instance.PlayClickButtonAudio();
-            if (PanelManager.instance.uiMain.isInShop && mGameData.mGameModel == GameModel.MainMenu)//在UIMail界面点击退出商城
+            if (PanelManager.instance.uiMain.isInShop && mGameData.mGameModel == GameModel.UILevel)//在UIMail界面点击退出商城
             {
                 if (PanelManager.instance.uiMain.isInShop)
                 {

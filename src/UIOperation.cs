@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;

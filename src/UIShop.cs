@@ -11,7 +11,6 @@ using System;
 using CommonWorkFlow;
 using CommonWorkFlow.SDKManager;
 using DG.Tweening;
-using LockstepFrame;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using com.adjust.sdk;
 using SimpleJson;
 using System.Threading;
 using System.Security.Cryptography.X509Certificates;
