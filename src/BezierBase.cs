@@ -1,0 +1,6 @@
+// Bezier path component that BaseBall looks up on its object; it carries no behaviour here.
+using UnityEngine;
+
+public class BezierBase : MonoBehaviour
+{
+}

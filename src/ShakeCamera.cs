@@ -1,0 +1,6 @@
+// Camera shake component; GameController only holds a reference to it.
+using UnityEngine;
+
+public class ShakeCamera : MonoBehaviour
+{
+}

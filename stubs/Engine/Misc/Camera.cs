@@ -1,0 +1,58 @@
+// Stand-in for UnityEngine.Camera (orthographic projection over the screen size; nothing is rendered).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    // Only orthographic math is modelled; the camera looks along +z without rotation.
+    public class Camera : Behaviour
+    {
+        static readonly List<Camera> s_Enabled = new List<Camera>();
+        float? m_Aspect;
+
+        public bool orthographic { get; set; } = true;
+        public float orthographicSize { get; set; } = 5f;
+        public float aspect { get => m_Aspect ?? (float)Screen.width / Screen.height; set => m_Aspect = value; }
+        public void ResetAspect() { m_Aspect = null; }
+
+        // the first enabled camera tagged "MainCamera"
+        public static Camera main
+        {
+            get
+            {
+                foreach (var c in s_Enabled) if (c != null && c.gameObject.CompareTag("MainCamera")) return c;
+                return null;
+            }
+        }
+
+        // z of the result = camera z + the given distance
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            Vector3 c = transform.position;
+            float h = orthographicSize, w = h * aspect;
+            return new Vector3(c.x + (position.x / Screen.width * 2f - 1f) * w,
+                               c.y + (position.y / Screen.height * 2f - 1f) * h,
+                               c.z + position.z);
+        }
+
+        // z of the result = distance from the camera along its view
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 c = transform.position;
+            float h = orthographicSize, w = h * aspect;
+            return new Vector3(((position.x - c.x) / w + 1f) * 0.5f * Screen.width,
+                               ((position.y - c.y) / h + 1f) * 0.5f * Screen.height,
+                               position.z - c.z);
+        }
+
+        internal override void OnEngineEnabledChanged(bool activeAndEnabled)
+        {
+            base.OnEngineEnabledChanged(activeAndEnabled);
+            s_Enabled.Remove(this);
+            if (activeAndEnabled) s_Enabled.Add(this);
+        }
+
+        internal override void OnEngineDestroyed() { base.OnEngineDestroyed(); s_Enabled.Remove(this); }
+
+        internal static void ResetAll() { s_Enabled.Clear(); }
+    }
+}
