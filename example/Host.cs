@@ -19,7 +19,7 @@ namespace GameHost
 
         public const string Help =
             "commands (one a line; each also runs 0.1 s of game time afterwards so taps take effect):\n" +
-            "  tap NAME|PATH   press the active button with that name or path end (topmost panel first)\n" +
+            "  tap NAME|PATH   press the active button with that name, path end or label, e.g. a level's number (topmost panel first)\n" +
             "  touch X Y       press the screen at X Y pixels (origin bottom-left)\n" +
             "  drag X Y        move the pressed pointer to X Y\n" +
             "  release         lift the pointer\n" +
@@ -188,7 +188,7 @@ namespace GameHost
             Say("tapped " + PathOf(button.transform) + (clicked ? "" : " (no click: not interactable)"));
         }
 
-        // an active button named so, or whose path ends so; the one in the topmost panel wins
+        // an active button named so, whose path ends so, or whose label reads so (a level's number); the one in the topmost panel wins
         public GameObject FindButton(string target)
         {
             if (string.IsNullOrEmpty(target)) return null;
@@ -198,7 +198,8 @@ namespace GameHost
             foreach (GameObject go in EngineHost.AllObjects)
             {
                 if (go == null || !go.activeInHierarchy || go.GetComponent<Button>() == null) continue;
-                if (go.name != target && !PathOf(go.transform).EndsWith(tail, StringComparison.Ordinal)) continue;
+                Text label = go.GetComponentInChildren<Text>();
+                if (go.name != target && !PathOf(go.transform).EndsWith(tail, StringComparison.Ordinal) && (label == null || label.text != target)) continue;
                 int rank = PanelRank(go);
                 if (best == null || rank > bestRank) { best = go; bestRank = rank; }
             }
