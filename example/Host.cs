@@ -197,7 +197,8 @@ namespace GameHost
             int bestRank = int.MinValue;
             foreach (GameObject go in EngineHost.AllObjects)
             {
-                if (go == null || !go.activeInHierarchy || go.GetComponent<Button>() == null) continue;
+                // only buttons on a canvas can be seen and pressed (the pooled level rows off the UI cannot)
+                if (go == null || !go.activeInHierarchy || go.GetComponent<Button>() == null || go.GetComponentInParent<Canvas>() == null) continue;
                 Text label = go.GetComponentInChildren<Text>();
                 if (go.name != target && !PathOf(go.transform).EndsWith(tail, StringComparison.Ordinal) && (label == null || label.text != target)) continue;
                 int rank = PanelRank(go);

@@ -220,7 +220,7 @@ public class BBGun : MonoBehaviour
                 go = EventSystem.current.currentSelectedGameObject;
             }
 
-            if (Input.GetMouseButton(0))
+            if (mGameData.currentOperation == 0 && Input.GetMouseButton(0))
             {
                 if (go != null)
                 {

@@ -29,9 +29,6 @@ namespace com.f.a.b.c
             return _instance;
         }
 
-        /// <summary>Forgets the SDK object, as a new app process would (for hosts and tests that restart the game).</summary>
-        public static void Reset() { _instance = null; }
-
         /// <summary>Shows an ad: {"adType":0 banner / 1 interstitial / 2 video,"adPlace":n}.</summary>
         public void cc(string json)
         {

@@ -72,9 +72,9 @@ namespace CommonWorkFlow.SDKManager
         {
             Debug.LogError("SDKDemo init");
             UserbirthDayInfor();
-            caculatePlayer7Day();
             sdkLogicInit();
             DeployPlatform();
+            caculatePlayer7Day();
             initBT();
             DontDestroyOnLoad(gameObject);
 		}

@@ -123,7 +123,9 @@ namespace UnityEngine
 
         static Type Search(string className)
         {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
+            // this engine's own load context first: a host may run several games side by side, one per context
+            var own = System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(AndroidJavaObject).Assembly);
+            foreach (var asm in own.Assemblies.Concat(AppDomain.CurrentDomain.GetAssemblies()))
             {
                 Type t = asm.GetType(className, false);
                 if (t != null) return t;
