@@ -14,7 +14,6 @@ using Xunit;
 
 public class ComponentJobTests
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
     // engine objects inside a run, by reflection
     static object New(GameRun run, string name, bool active = true)
@@ -32,16 +31,6 @@ public class ComponentJobTests
     static object Del(Type type, Delegate d) => Delegate.CreateDelegate(type, d.Target, d.Method);
     static Type Cb(GameRun run, Type arg = null) =>
         arg == null ? run.Type("CommonWorkFlow.Callback") : run.Type("CommonWorkFlow.Callback`1").MakeGenericType(arg);
-
-    static void Put(object target, string member, object value)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            if (t.GetField(member, Any | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
-            if (t.GetProperty(member, Any | BindingFlags.DeclaredOnly) is PropertyInfo p) { p.SetValue(target, value); return; }
-        }
-        throw new ArgumentException(member);
-    }
 
     // a public method picked by the types of its arguments (for overloads of equal length)
     static object Inv(object target, string method, params object[] args) =>
@@ -128,7 +117,7 @@ public class ComponentJobTests
         object State() => Inv(anim, "GetCurrentAnimatorStateInfo", 0);
         Assert.Equal("Stop", Mode());
 
-        Put(h, "manimationName", "Open");
+        run.Set(h, "manimationName", "Open");
         run.Call(h, "AnimationPlay");
         Assert.Equal("PlayForward", Mode());
         Assert.True((bool)Inv(State(), "IsName", "Open"));
@@ -157,10 +146,10 @@ public class ComponentJobTests
         run.Call(h, "OnAnimationClipFinish");
         run.Call(h, "AnimationFunc1");
         Type action = run.Type("UnityEngine.Events.UnityAction");
-        Put(h, "OnAnimationFinish", Del(action, (Action)(() => finished++)));
+        run.Set(h, "OnAnimationFinish", Del(action, (Action)(() => finished++)));
         run.Call(h, "OnAnimationClipFinish");
         Assert.Equal((1, 0), (finished, func1));
-        Put(h, "AnimationFunc_1", Del(action, (Action)(() => func1++)));
+        run.Set(h, "AnimationFunc_1", Del(action, (Action)(() => func1++)));
         run.Call(h, "AnimationFunc1");
         Assert.Equal((1, 1), (finished, func1));
     }
@@ -185,8 +174,8 @@ public class ComponentJobTests
             {
                 object go = New(run, effect);
                 object text = Add(run, go, "UnityEngine.UI.Text");
-                Put(text, "text", "AB C");
-                if (isFancy) Put(text, "material", fancy);
+                run.Set(text, "text", "AB C");
+                if (isFancy) run.Set(text, "material", fancy);
                 object fx = Add(run, go, effect);
                 // the glyph mesh of the text (3 visible characters, 6 stream verts each), carrying uv1 (1, 1)
                 object vh = Activator.CreateInstance(run.Type("UnityEngine.UI.VertexHelper"));
@@ -281,7 +270,7 @@ public class ComponentJobTests
 
         // AutoHide: off hideTime after enable
         object hideGo = New(run, "AutoHideObj", active: false);
-        Put(Add(run, hideGo, "AutoHide"), "hideTime", 0.5f);
+        run.Set(Add(run, hideGo, "AutoHide"), "hideTime", 0.5f);
         run.Call(hideGo, "SetActive", true);
         Run(run, 0.4f);
         Assert.True(Active(run, hideGo));
@@ -316,7 +305,7 @@ public class ComponentJobTests
         object image = New(run, "Image"), ads = New(run, "ads");
         run.Call(Tr(run, image), "SetParent", Tr(run, button));
         run.Call(Tr(run, ads), "SetParent", Tr(run, image));
-        Put(Tr(run, ads), "localPosition", Vec(run, 3f, 50f));
+        run.Set(Tr(run, ads), "localPosition", Vec(run, 3f, 50f));
         object press = Add(run, button, "FreePropButtonEvent");
         run.Call(button, "SetActive", true);
         run.Call(press, "OnPointerDown", (object)null);
@@ -329,7 +318,7 @@ public class ComponentJobTests
 
         // FallDownObj: falls to the given local y in 1 s with a bounce, then turns off
         object fall = New(run, "Fall");
-        Put(Tr(run, fall), "localPosition", Vec(run, 0f, 5f));
+        run.Set(Tr(run, fall), "localPosition", Vec(run, 0f, 5f));
         run.Call(Add(run, fall, "FallDownObj"), "Emite", 1f);
         var ys = new List<float>();
         for (int i = 0; i < 70 && Active(run, fall); i++)

@@ -82,6 +82,17 @@ public sealed class GameRun : IDisposable
         else t.GetProperty(member, Any).SetValue(null, value);
     }
 
+    // sets an instance field or property of the target (of its type or a base)
+    public void Set(object target, string member, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            if (t.GetField(member, Any | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(target, value); return; }
+            if (t.GetProperty(member, Any | BindingFlags.DeclaredOnly) is PropertyInfo p && p.CanWrite) { p.SetValue(target, value); return; }
+        }
+        throw new ArgumentException(member);
+    }
+
     public object Call(string type, string method, params object[] args) =>
         Type(type).GetMethods(Any).First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(null, args);
     public object Call(object target, string method, params object[] args) =>
@@ -99,6 +110,21 @@ public sealed class GameRun : IDisposable
         }
         return null;
     }
+
+    public object Map => Get(Get("GameController", "_instance"), "mapRoot");
+    public System.Collections.IList Balls => (System.Collections.IList)Get(Get(Map, "shootGun"), "_WorldBallsPool");
+
+    // the gift day as UIMain keeps it: GMT year, month and day without padding
+    public static string Today { get { DateTime d = DateTime.UtcNow; return "" + d.Year + d.Month + d.Day; } }
+
+    // saved data of a player who reached level maxLevel + 1 (every level known) and took the gift on giftTime (today)
+    public static Action<GameRun> Saved(int maxLevel, string giftTime = null, int props = 2, bool access = false, Action<GameRun> more = null) => r =>
+    {
+        r.Call("UnityEngine.PlayerPrefs", "SetString", "PlayerData", "{\"MaxLevel\":" + maxLevel + ",\"GiftTime\":\"" + (giftTime ?? Today) +
+            "\",\"aldreadyAccess\":" + (access ? "true" : "false") + ",\"aldreadySign\":true,\"PropDB\":{\"0\":" + props + ",\"1\":" + props + "}}");
+        r.Call("UnityEngine.PlayerPrefs", "SetString", "JdataStar", "{" + string.Join(",", Enumerable.Range(0, 20).Select(i => "\"" + i + "\":{\"ID\":" + i + "}")) + "}");
+        more?.Invoke(r);
+    };
 
     public int Lives => (int)Get("mGameData", "currentLives");
     public int Prop(int id) => ((System.Collections.Generic.Dictionary<string, int>)Get("mGameData", "DBPropNums"))[id.ToString()];

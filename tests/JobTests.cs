@@ -7,20 +7,12 @@ using Xunit;
 
 public class JobTests
 {
-    // the gift day as UIMain keeps it: GMT year, month and day without padding
-    static string Today { get { DateTime d = DateTime.UtcNow; return "" + d.Year + d.Month + d.Day; } }
-
     // saved data of a player who reached level maxLevel + 1 and took today's gift, with props 1/1; at the main menu
-    static GameRun Saved(int maxLevel, string giftTime = null) => new GameRun(beforeStart: r =>
-    {
-        r.Call("UnityEngine.PlayerPrefs", "SetString", "PlayerData", "{\"MaxLevel\":" + maxLevel + ",\"GiftTime\":\"" + (giftTime ?? Today) +
-            "\",\"aldreadyAccess\":false,\"aldreadySign\":true,\"PropDB\":{\"0\":1,\"1\":1}}");
-        r.Call("UnityEngine.PlayerPrefs", "SetString", "JdataStar", "{" + string.Join(",", Enumerable.Range(0, 20).Select(i => "\"" + i + "\":{\"ID\":" + i + "}")) + "}");
-    }).ToMainMenu();
+    static GameRun Saved(int maxLevel, string giftTime = null) => new GameRun(beforeStart: GameRun.Saved(maxLevel, giftTime, 1)).ToMainMenu();
+    static string Today => GameRun.Today;
 
     static float F(GameRun run, object o, string member) => (float)run.Get(o, member);
     static object Pos(GameRun run, object component) => run.Get(run.Get(component, "transform"), "position");
-    static IList Balls(GameRun run) => (IList)run.Get(run.Get(run.Find("MapRoot"), "shootGun"), "_WorldBallsPool");
     // screen x of a world x (camera at 2.5, ortho size 5.4 on 720x1280)
     static int ScreenX(float x) => (int)Math.Round((x - 2.5f) / 3.0375f * 360 + 360);
     // the level numbers the level select shows as playable
@@ -155,7 +147,7 @@ public class JobTests
         run.Do("tap StartButton", "wait 0.5");
         object map = run.Find("MapRoot");
         object paddle = run.Get(run.Get(map, "shootGun"), "MovingColliderTrans");
-        object ball = Balls(run)[0];
+        object ball = run.Balls[0];
         // the paddle follows the finger and carries the ball; release launches it
         run.Do("touch 360 300", "drag " + ScreenX(1.5f) + " 300");
         Assert.Equal(1.5f, F(run, Pos(run, paddle), "x"), 1);
@@ -170,7 +162,7 @@ public class JobTests
         for (int step = 0; step < 600 && (bool)run.Get("mGameData", "OnBattle"); step++)
         {
             float soonest = float.MaxValue;
-            foreach (object b in Balls(run))
+            foreach (object b in run.Balls)
             {
                 object p = Pos(run, b), v = run.Get(run.Get(b, "_rigidbody"), "velocity");
                 float y = F(run, p, "y"), vy = F(run, v, "y");
@@ -202,10 +194,10 @@ public class JobTests
         run.Do("tap StartButton", "wait 0.5", "touch 360 300", "release", "wait 0.2");
         string shown = run.Do("tap Shoot", "show");
         Assert.Contains("Shoot/Text: X0", shown);
-        Assert.Equal(4, Balls(run).Count);
+        Assert.Equal(4, run.Balls.Count);
         shown = run.Do("tap Clone", "wait 0.1", "show");
         Assert.Contains("Clone/Text: X0", shown);
-        Assert.True(Balls(run).Count >= 8);
+        Assert.True(run.Balls.Count >= 8);
         Assert.Contains("\"PropDB\":{\"0\":0,\"1\":0}", run.Pref("PlayerData"));
 
         // none left: the shop opens dimmed over the stopped battle; its back button returns
@@ -225,7 +217,7 @@ public class JobTests
     {
         using var run = Saved(0);
         run.Do("tap StartButton", "wait 0.5", "touch 360 300", "release", "wait 0.2");
-        object ball = Balls(run)[0];
+        object ball = run.Balls[0];
         string shown = run.Do("tap PauseButton", "show");
         Assert.Contains("open panels: UIBattle, UISetting (current UISetting)", shown);
         Assert.Contains("timeScale 0", shown);
@@ -246,7 +238,7 @@ public class JobTests
         Assert.Contains("open panels: UIBattle (current UIBattle)", shown);
         Assert.Contains("level 1 (max reached 1), in battle", shown);
         Assert.Contains("balls in play 1, blocks left 12", shown);
-        Assert.Equal(2.04f, F(run, Pos(run, Balls(run)[0]), "y"), 2);
+        Assert.Equal(2.04f, F(run, Pos(run, run.Balls[0]), "y"), 2);
 
         shown = run.Do("tap PauseButton", "tap BackHomeButton", "wait 0.5", "show");
         Assert.Contains("open panels: UIMain (current UIMain)", shown);

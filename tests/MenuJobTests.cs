@@ -9,19 +9,10 @@ using Xunit;
 
 public class MenuJobTests
 {
-    // saved data for a player who reached level max + 1, took today's gift and has 2/2 props
-    static Action<GameRun> Saved(int max, bool access = false, Action<GameRun> more = null) => r =>
-    {
-        DateTime d = DateTime.UtcNow;
-        r.Call("UnityEngine.PlayerPrefs", "SetString", "PlayerData", "{\"MaxLevel\":" + max + ",\"GiftTime\":\"" + d.Year + d.Month + d.Day +
-            "\",\"aldreadyAccess\":" + (access ? "true" : "false") + ",\"aldreadySign\":true,\"PropDB\":{\"0\":2,\"1\":2}}");
-        r.Call("UnityEngine.PlayerPrefs", "SetString", "JdataStar", "{" + string.Join(",", Enumerable.Range(0, 20).Select(i => "\"" + i + "\":{\"ID\":" + i + "}")) + "}");
-        more?.Invoke(r);
-    };
+    static Action<GameRun> Saved(int max, bool access = false, Action<GameRun> more = null) => GameRun.Saved(max, null, 2, access, more);
 
     static object View(GameRun r, string name) => r.Get(r.Get("PanelManager", "instance"), name);
-    static object Map(GameRun r) => r.Get(r.Get("GameController", "_instance"), "mapRoot");
-    static float PaddleX(GameRun r) => (float)r.Get(r.Get(r.Get(r.Get(Map(r), "shootGun"), "MovingColliderTrans"), "position"), "x");
+    static float PaddleX(GameRun r) => (float)r.Get(r.Get(r.Get(r.Get(r.Map, "shootGun"), "MovingColliderTrans"), "position"), "x");
     static string Panels(string shown) => shown.Split('\n').First(l => l.StartsWith("> open panels:"));
     // runs the game until ok (at most 10 s of real time)
     static void Until(GameRun r, Func<bool> ok)
@@ -36,7 +27,7 @@ public class MenuJobTests
     // every block of the level broken (the balls' own OnRaycast), then the success panel's delay
     static string Win(GameRun r)
     {
-        foreach (object c in ((IEnumerable)r.Get(Map(r), "BaseColliders")).Cast<object>().ToList())
+        foreach (object c in ((IEnumerable)r.Get(r.Map, "BaseColliders")).Cast<object>().ToList())
             if ((int)r.Get("mGameData", "currentSquareCount") > 0) r.Call(c, "OnRaycast", 99);
         return r.Do("wait 1", "show");
     }

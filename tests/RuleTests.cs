@@ -9,23 +9,9 @@ using Xunit;
 
 public class RuleTests
 {
-    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
-
-    // sets an instance field or property (of the type or a base)
-    static void Put(object t, string member, object v)
-    {
-        for (Type ty = t.GetType(); ty != null; ty = ty.BaseType)
-        {
-            if (ty.GetField(member, Any | BindingFlags.DeclaredOnly) is FieldInfo f) { f.SetValue(t, v); return; }
-            if (ty.GetProperty(member, Any | BindingFlags.DeclaredOnly) is PropertyInfo p && p.CanWrite) { p.SetValue(t, v); return; }
-        }
-        throw new ArgumentException(member);
-    }
 
     static object Gc(GameRun r) => r.Get("GameController", "_instance");
-    static object Map(GameRun r) => r.Get(Gc(r), "mapRoot");
-    static object Gun(GameRun r) => r.Get(Map(r), "shootGun");
-    static IList Balls(GameRun r) => (IList)r.Get(Gun(r), "_WorldBallsPool");
+    static object Gun(GameRun r) => r.Get(r.Map, "shootGun");
     static void Frames(GameRun r, int n) { for (int i = 0; i < n; i++) r.Call("UnityEngine.EngineHost", "Frame"); }
     static bool FramesUntil(GameRun r, Func<bool> done, int max = 90)
     {
@@ -194,7 +180,7 @@ public class RuleTests
     public void MapRoot_PropWeightsHeartCapScatterSplitCapLostRoundsAndFail()
     {
         using var run = Battle();
-        object map = Map(run), gun = Gun(run);
+        object map = run.Map, gun = Gun(run);
         IList blocks = (IList)run.Get(map, "BaseColliders");
         foreach (object b in blocks) run.Call(b, "initChunk", 100);   // stray balls cannot break them
         object paddle = run.Get(gun, "MovingColliderTrans");
@@ -203,7 +189,7 @@ public class RuleTests
         object Break(params string[] w)
         {
             run.Call(map, "initPropCreate", Json(run, "AddHeard", w[0], "scattering", w[1], "Spliting", w[2], "Null", w[3]));
-            Put(map, "PrpoCanCreate", false);
+            run.Set(map, "PrpoCanCreate", false);
             int before = (int)run.Get("mGameData", "currentSquareCount");
             run.Call(blocks[next++], "OnRaycast", 100);
             Assert.Equal(before - 1, (int)run.Get("mGameData", "currentSquareCount"));
@@ -229,21 +215,21 @@ public class RuleTests
         Assert.Equal(99, run.Lives);                     // capped at 99
         Assert.Contains("LifeInfo/Text: X99", run.Do("show"));
 
-        Assert.Single(Balls(run));
+        Assert.Single(run.Balls);
         Break("0", "1", "0", "0");
         Caught("propScatteringList");
-        Assert.Equal(4, Balls(run).Count);               // scattering: three more balls
+        Assert.Equal(4, run.Balls.Count);               // scattering: three more balls
         Break("0", "0", "1", "0");
         Caught("propSplitingList");
-        Assert.Equal(12, Balls(run).Count);              // splitting: two more for every ball
+        Assert.Equal(12, run.Balls.Count);              // splitting: two more for every ball
 
         // at 210 balls splitting raises the weights instead (the Clone button spends a prop on it)
-        IList pool = Balls(run);
+        IList pool = run.Balls;
         while (pool.Count < 210) pool.Add(pool[0]);
         float w1 = weights[1], w3 = weights[3];
         run.Do("tap Clone");
         Assert.Equal(1, run.Prop(1));
-        Assert.Equal(210, Balls(run).Count);
+        Assert.Equal(210, run.Balls.Count);
         Assert.Equal(w1 + 200, weights[1]);
         Assert.Equal(w3 + 1000, weights[3]);
         while (pool.Count > 12) pool.RemoveAt(pool.Count - 1);
@@ -253,17 +239,17 @@ public class RuleTests
         void LoseRound()
         {
             run.Do("touch 360 300", "release", "wait 0.2");
-            foreach (object b in Balls(run))
+            foreach (object b in run.Balls)
             {
                 object rb = run.Get(b, "_rigidbody");
-                Put(rb, "position", V2(run, 0.5f, 1.45f));
-                Put(rb, "velocity", V2(run, 0, -6));
+                run.Set(rb, "position", V2(run, 0.5f, 1.45f));
+                run.Set(rb, "velocity", V2(run, 0, -6));
             }
             run.Do("wait 0.3");
         }
         LoseRound();
         Assert.Equal(0, run.Lives);
-        Assert.Single(Balls(run));
+        Assert.Single(run.Balls);
         Assert.True((bool)run.Get("mGameData", "OnBattle"));
         Assert.False((bool)run.Get(gun, "isShooting"));
         Assert.Contains("LifeInfo/Text: X0", run.Do("show"));
@@ -330,12 +316,12 @@ public class RuleTests
         // level 1 replaced by one tile of each kind (local x, y, kind, score)
         using var run = Battle(r =>
         {
-            object builder = r.Get(Map(r), "levelBuilder");
+            object builder = r.Get(r.Map, "levelBuilder");
             ((IList)r.Get(builder, "LevelDBPlist"))[0] = "Rules%{}%0,10,0,3;1,10,1;2,10,2,2;3,10,3,1;" +
                 "8,10,0,2;8,9,0,2;7,9,0,2;5,4,0,2;8,4,4;8,1,5";
         });
         object gun = Gun(run);
-        IList blocks = (IList)run.Get(Map(run), "BaseColliders");
+        IList blocks = (IList)run.Get(run.Map, "BaseColliders");
         Assert.Equal(8, blocks.Count);
         object a = blocks[0], fix = blocks[1], sw = blocks[2], boom = blocks[3], c1 = blocks[4], c2 = blocks[5], c3 = blocks[6], row = blocks[7];
         int Left() => (int)run.Get("mGameData", "currentSquareCount");
@@ -385,7 +371,7 @@ public class RuleTests
         Assert.True(FramesUntil(run, () => Score(c1) == 1));
         Park(ball);
         Assert.Equal(new[] { 1, 1, 2, 2 }, new[] { Score(c1), Score(c2), Score(c3), Score(row) });
-        Put(run.Find("BarCollider"), "Direction", true);
+        run.Set(run.Find("BarCollider"), "Direction", true);
         ball = Shoot(3.5f, 5.94f, 1, 0);
         Assert.True(FramesUntil(run, () => Score(row) == 1));
         Park(ball);
@@ -397,7 +383,7 @@ public class RuleTests
         object sprite = run.Get(ball, "sprite");
         Assert.Equal(216 / 255f, F(run, run.Get(sprite, "color"), "g"), 3);
         Park(ball);
-        Put(sprite, "color", Activator.CreateInstance(run.Type("UnityEngine.Color"), 1f, 1f, 1f, 1f));
+        run.Set(sprite, "color", Activator.CreateInstance(run.Type("UnityEngine.Color"), 1f, 1f, 1f, 1f));
         run.Call(run.Get(ball, "transform"), "set_position", V3(run, 3.5f, 4.44f));
         run.Call(ball, "SetDirectionVec2", V2(run, 1, 0));
         run.Call(ball, "Moving");
@@ -441,15 +427,15 @@ public class RuleTests
 
         // a reward calls the finish callback; closing calls it for an interstitial only
         int done = 0;
-        Put(sdk, "_isfinish", Cb(run, () => done++));
-        Put(sdk, "ADSPlaying", true);
+        run.Set(sdk, "_isfinish", Cb(run, () => done++));
+        run.Set(sdk, "ADSPlaying", true);
         Msg("\"msgType\":1,\"adType\":2,\"reward\":0");
         Assert.Equal(0, done);
         Assert.True((bool)run.Get(sdk, "ADSPlaying"));
         Msg("\"msgType\":1,\"adType\":2,\"reward\":1");
         Assert.Equal(1, done);
         Assert.False((bool)run.Get(sdk, "ADSPlaying"));
-        Put(sdk, "ADSPlaying", true);
+        run.Set(sdk, "ADSPlaying", true);
         Msg("\"msgType\":2,\"adType\":2,\"adPlayStatus\":1");
         Assert.True((bool)run.Get(sdk, "ADSPlaying"));
         Msg("\"msgType\":2,\"adType\":2,\"adPlayStatus\":0");
