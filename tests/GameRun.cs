@@ -24,6 +24,7 @@ public sealed class GameRun : IDisposable
 
     readonly Context context = new Context();
     readonly StringWriter log = new StringWriter();
+    readonly TextWriter writer;     // the log, locked: the game's SDK timer logs from another thread
     readonly TextWriter console = Console.Out;
     readonly object host;
     public readonly string PrefsFile;
@@ -32,26 +33,27 @@ public sealed class GameRun : IDisposable
     public GameRun(bool offline = false, string prefs = null, Action<GameRun> beforeStart = null)
     {
         PrefsFile = prefs ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
-        Console.SetOut(log);
+        writer = TextWriter.Synchronized(log);
+        Console.SetOut(writer);
         Set("StandIns.Settings", "HttpProxy", "http://127.0.0.1:0");
         Set("UnityEngine.EngineHost", "LogToConsole", true);
         Set("UnityEngine.EngineHost", "PlayerPrefsFile", PrefsFile);
         Call("UnityEngine.Random", "InitState", 7);
-        host = Activator.CreateInstance(Type("GameHost.Host"), TextReader.Null, log);
+        host = Activator.CreateInstance(Type("GameHost.Host"), TextReader.Null, writer);
         host.GetType().GetField("Offline").SetValue(host, offline);
         host.GetType().GetField("PrefsFile").SetValue(host, PrefsFile);
         beforeStart?.Invoke(this);
         host.GetType().GetMethod("Start").Invoke(host, null);
     }
 
-    public string Output => log.ToString();
+    public string Output { get { lock (writer) return log.ToString(); } }
 
     // runs player commands; returns what they printed
     public string Do(params string[] commands)
     {
-        int from = log.GetStringBuilder().Length;
+        int from = Output.Length;
         foreach (string c in commands) host.GetType().GetMethod("Execute").Invoke(host, new object[] { c });
-        return log.ToString().Substring(from);
+        return Output.Substring(from);
     }
 
     // loads to the main menu: loading bar, battle scene, saved data, level select opened and closed
