@@ -1,12 +1,10 @@
 // Stand-in for UnityEngine.Camera (orthographic projection over the screen size; nothing is rendered).
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     // Only orthographic math is modelled; the camera looks along +z without rotation.
     public class Camera : Behaviour
     {
-        static readonly List<Camera> s_Enabled = new List<Camera>();
         float? m_Aspect;
 
         public bool orthographic { get; set; } = true;
@@ -19,7 +17,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (var c in s_Enabled) if (c != null && c.gameObject.CompareTag("MainCamera")) return c;
+                foreach (var c in FindObjectsOfType<Camera>()) if (c.enabled && c.gameObject.CompareTag("MainCamera")) return c;
                 return null;
             }
         }
@@ -43,16 +41,5 @@ namespace UnityEngine
                                ((position.y - c.y) / h + 1f) * 0.5f * Screen.height,
                                position.z - c.z);
         }
-
-        internal override void OnEngineEnabledChanged(bool activeAndEnabled)
-        {
-            base.OnEngineEnabledChanged(activeAndEnabled);
-            s_Enabled.Remove(this);
-            if (activeAndEnabled) s_Enabled.Add(this);
-        }
-
-        internal override void OnEngineDestroyed() { base.OnEngineDestroyed(); s_Enabled.Remove(this); }
-
-        internal static void ResetAll() { s_Enabled.Clear(); }
     }
 }

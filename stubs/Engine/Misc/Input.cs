@@ -165,9 +165,7 @@ namespace UnityEngine
         {
             HostInput.Reset();
             EventSystem.ResetAll();
-            ScrollRect.ResetAll();
             Graphic.ResetAll();
-            Camera.ResetAll();
         }
     }
 }

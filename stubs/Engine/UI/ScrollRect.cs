@@ -27,8 +27,6 @@ namespace UnityEngine.UI
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
-        static readonly List<ScrollRect> s_Active = new List<ScrollRect>();
-
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get; set; }
@@ -92,26 +90,16 @@ namespace UnityEngine.UI
         internal static ScrollRect At(Vector2 screenPoint, out float scale)
         {
             scale = 1f;
-            for (int i = s_Active.Count - 1; i >= 0; i--)
+            var all = FindObjectsOfType<ScrollRect>();
+            for (int i = all.Length - 1; i >= 0; i--)
             {
-                var s = s_Active[i];
-                if (s == null || s.content == null) continue;
+                var s = all[i];
+                if (!s.enabled || s.content == null) continue;
                 var rt = s.transform as RectTransform ?? s.GetComponent<RectTransform>();
                 if (rt == null) continue;
                 if (Canvas.ScreenRect(rt, out scale).Contains(screenPoint)) return s;
             }
             return null;
         }
-
-        internal override void OnEngineEnabledChanged(bool activeAndEnabled)
-        {
-            base.OnEngineEnabledChanged(activeAndEnabled);
-            s_Active.Remove(this);
-            if (activeAndEnabled) s_Active.Add(this);
-        }
-
-        internal override void OnEngineDestroyed() { base.OnEngineDestroyed(); s_Active.Remove(this); }
-
-        internal static void ResetAll() { s_Active.Clear(); }
     }
 }
