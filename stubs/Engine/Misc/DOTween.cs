@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack, InBounce, OutBounce, InOutBounce }
+    public enum Ease { Unset, Linear, OutQuad, OutBounce }
 
     public abstract class Tween
     {
@@ -22,30 +22,29 @@ namespace DG.Tweening
         internal abstract void Apply(float eased);
     }
 
+    // moves a transform's local y
     public class Tweener : Tween
     {
         readonly Transform m_Target;
-        readonly Func<Vector3> m_Get;
-        readonly Action<Vector3> m_Set;
-        readonly Vector3 m_End;
-        readonly bool m_OnlyY, m_Snap;
-        Vector3 m_Start;
+        readonly float m_End;
+        readonly bool m_Snap;
+        float m_Start;
 
-        internal Tweener(Transform target, Func<Vector3> get, Action<Vector3> set, Vector3 end, float duration, bool onlyY, bool snap)
+        internal Tweener(Transform target, float end, float duration, bool snap)
         {
-            m_Target = target; m_Get = get; m_Set = set; m_End = end; m_Duration = duration; m_OnlyY = onlyY; m_Snap = snap;
+            m_Target = target; m_End = end; m_Duration = duration; m_Snap = snap;
             DOTween.s_Tweens.Add(this);
         }
 
         internal override bool TargetAlive => m_Target != null;
-        internal override void Begin() { m_Start = m_Get(); m_Started = true; }
+        internal override void Begin() { m_Start = m_Target.localPosition.y; m_Started = true; }
 
         internal override void Apply(float t)
         {
-            Vector3 v = Vector3.LerpUnclamped(m_Start, m_End, t);
-            if (m_Snap) v = new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z));
-            if (m_OnlyY) { Vector3 cur = m_Get(); cur.y = v.y; v = cur; }
-            m_Set(v);
+            Vector3 v = m_Target.localPosition;
+            v.y = Mathf.LerpUnclamped(m_Start, m_End, t);
+            if (m_Snap) v.y = Mathf.Round(v.y);
+            m_Target.localPosition = v;
         }
     }
 
@@ -78,14 +77,8 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            new Tweener(target, () => target.position, v => target.position = v, endValue, duration, false, snapping);
-
-        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
-            new Tweener(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, false, snapping);
-
         public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
-            new Tweener(target, () => target.localPosition, v => target.localPosition = v, new Vector3(0, endValue, 0), duration, true, snapping);
+            new Tweener(target, endValue, duration, snapping);
     }
 
     public static class TweenSettingsExtensions
@@ -99,27 +92,14 @@ namespace DG.Tweening.Core.Easing
 {
     public static class EaseManager
     {
-        // eased progress (0..1, may overshoot for Back) at time of duration
+        // eased progress (0..1) at time of duration
         public static float Evaluate(Ease ease, float time, float duration)
         {
             float t = duration > 0 ? Mathf.Clamp01(time / duration) : 1f;
-            const float s = 1.70158f;
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2f);
-                case Ease.InOutSine: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1f);
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : -1f + (4f - 2f * t) * t;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: { float u = t - 1f; return u * u * u + 1f; }
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : (t - 1f) * (2f * t - 2f) * (2f * t - 2f) + 1f;
-                case Ease.InBack: return t * t * ((s + 1f) * t - s);
-                case Ease.OutBack: { float u = t - 1f; return u * u * ((s + 1f) * u + s) + 1f; }
-                case Ease.InBounce: return 1f - OutBounce(1f - t);
                 case Ease.OutBounce: return OutBounce(t);
-                case Ease.InOutBounce: return t < 0.5f ? (1f - OutBounce(1f - 2f * t)) * 0.5f : OutBounce(2f * t - 1f) * 0.5f + 0.5f;
                 default: return -t * (t - 2f); // OutQuad (also Unset)
             }
         }
