@@ -28,8 +28,6 @@ namespace java.io
         }
 
         public bool exists() { return System.IO.File.Exists(_path) || Directory.Exists(_path); }
-        public string getPath() { return _path; }
-        public string getAbsolutePath() { return Path.GetFullPath(_path); }
         public override string ToString() { return _path; }
     }
 }

@@ -23,24 +23,6 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float m_Until = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (m_Until < 0f) m_Until = Time.realtimeSinceStartup + waitTime;
-                bool wait = Time.realtimeSinceStartup < m_Until;
-                if (!wait) m_Until = -1f;
-                return wait;
-            }
-        }
-        public override void Reset() => m_Until = -1f;
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal volatile bool m_IsDone;
@@ -55,7 +37,6 @@ namespace UnityEngine
         internal enum Wait { Frame, Seconds, EndOfFrame, Fixed, Async, Custom, Child }
         internal IEnumerator m_Routine;
         internal MonoBehaviour m_Owner;
-        internal string m_MethodName;
         internal bool m_Done;
         internal Wait m_Wait;
         internal int m_YieldFrame;

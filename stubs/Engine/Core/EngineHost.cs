@@ -118,18 +118,6 @@ namespace UnityEngine
             while (Time.s_UnscaledTime < end) Frame();
         }
 
-        // frames until cond() is true (checked before each frame) or maxSeconds passed; returns cond()
-        public static bool RunUntil(Func<bool> cond, float maxSeconds)
-        {
-            float end = Time.s_UnscaledTime + maxSeconds - 1e-5f;
-            while (!cond())
-            {
-                if (Time.s_UnscaledTime >= end) return false;
-                Frame();
-            }
-            return true;
-        }
-
         public static void SendFocus(bool focus)
         {
             Lifecycle.Broadcast(i => i.OnApplicationFocus, new object[] { focus });

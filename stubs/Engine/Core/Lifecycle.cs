@@ -135,18 +135,6 @@ namespace UnityEngine
             foreach (var go in s_Objects) if (!go.m_Destroyed) l.Add(go);
             return l;
         }
-        internal static int RootIndex(Transform t)
-        {
-            int i = 0;
-            var scene = t.gameObject.m_Scene;
-            foreach (var go in s_Objects)
-            {
-                if (go.m_Destroyed || go.m_Transform.m_Parent != null || go.m_Scene != scene) continue;
-                if (go.m_Transform == t) return i;
-                i++;
-            }
-            return 0;
-        }
 
         // ---- calling scripts ----
         internal static void Call(MonoBehaviour mb, MethodInfo m)
@@ -406,11 +394,6 @@ namespace UnityEngine
         internal static void Cancel(MonoBehaviour mb, string name)
         {
             foreach (var e in s_List) if (e.mb == (object)mb && (name == null || e.name == name)) e.dead = true;
-        }
-        internal static bool IsInvoking(MonoBehaviour mb, string name)
-        {
-            foreach (var e in s_List) if (!e.dead && e.mb == (object)mb && (name == null || e.name == name)) return true;
-            return false;
         }
         internal static void Run()
         {

@@ -75,18 +75,7 @@ namespace UnityEngine
         }
 
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static string GetString(string key) => Get(key, "");
-        public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
-        public static int GetInt(string key) => Get(key, 0);
-        public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-        public static float GetFloat(string key) => Get(key, 0f);
-        public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
-        public static bool HasKey(string key) { lock (s_Lock) return key != null && Data().ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (s_Lock) { if (key != null && Data().Remove(key)) Write(); } }
-        public static void DeleteAll() { lock (s_Lock) { Data().Clear(); Write(); } }
-        public static void Save() { lock (s_Lock) Write(); }
 
         // forget the in-memory copy; the file is read again on next use
         internal static void Unload() { lock (s_Lock) s_Data = null; }

@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         internal string name, tag, prefab;
         internal bool active = true;
-        internal int layer, line;
+        internal int layer;
         internal Vector3? pos, rot, scale;
         internal readonly List<PrefabComp> comps = new List<PrefabComp>();
         internal readonly List<PrefabNode> children = new List<PrefabNode>();
@@ -120,7 +120,7 @@ namespace UnityEngine
 
         static PrefabNode ParseObjectLine(string text, string prefab, int ln)
         {
-            var n = new PrefabNode { line = ln, prefab = prefab };
+            var n = new PrefabNode { prefab = prefab };
             Match m;
             while ((m = s_Flag.Match(text)).Success)
             {

@@ -80,7 +80,6 @@ namespace UnityEngine
             foreach (var o in LoadAll(path, typeof(T))) l.Add((T)o);
             return l.ToArray();
         }
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             var l = new List<Object>();

@@ -4,55 +4,22 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    internal sealed class SceneData
-    {
-        internal readonly string name;
-        internal readonly int handle;
-        internal bool loaded = true;
-        internal SceneData(string name, int handle) { this.name = name; this.handle = handle; }
-    }
-
-    public struct Scene : IEquatable<Scene>
-    {
-        readonly SceneData m_Data;
-        internal Scene(SceneData d) { m_Data = d; }
-        public string name => m_Data?.name;
-        public int handle => m_Data?.handle ?? 0;
-        public bool isLoaded => m_Data != null && m_Data.loaded;
-        public bool IsValid() => m_Data != null;
-        public bool Equals(Scene o) => m_Data == o.m_Data;
-        public override bool Equals(object o) => o is Scene s && Equals(s);
-        public override int GetHashCode() => handle;
-        public static bool operator ==(Scene a, Scene b) => a.m_Data == b.m_Data;
-        public static bool operator !=(Scene a, Scene b) => a.m_Data != b.m_Data;
-    }
-
-    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    internal sealed class SceneData { }
 
     public static class SceneManager
     {
         static readonly Dictionary<string, Action> s_Builders = new Dictionary<string, Action>();
         static readonly List<AsyncOperation> s_Pending = new List<AsyncOperation>();
         static readonly Dictionary<AsyncOperation, string> s_PendingNames = new Dictionary<AsyncOperation, string>();
-        static int s_NextHandle = 1;
-        internal static SceneData s_Active = new SceneData("", s_NextHandle++);
+        internal static SceneData s_Active = new SceneData();
         internal static SceneData s_Building;           // scene whose builder is running
-        internal static readonly SceneData s_DontDestroy = new SceneData("DontDestroyOnLoad", -1);
-
-        public static Scene GetActiveScene() => new Scene(s_Active);
+        internal static readonly SceneData s_DontDestroy = new SceneData();
 
         internal static bool Has(string name) => name != null && s_Builders.ContainsKey(name);
 
         internal static void Register(string name, Action builder) => s_Builders[name] = builder;
 
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            var op = Queue(sceneName);
-            if (op != null) op.m_Progress = 0.9f;     // activates at the end of this frame
-        }
         public static AsyncOperation LoadSceneAsync(string sceneName) => Queue(sceneName);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName);
 
         static AsyncOperation Queue(string name)
         {
@@ -91,9 +58,7 @@ namespace UnityEngine.SceneManagement
         internal static void Activate(string name)
         {
             Lifecycle.DestroyAllRoots(s_DontDestroy);
-            var data = new SceneData(name, s_NextHandle++);
-            var old = s_Active;
-            old.loaded = false;
+            var data = new SceneData();
             s_Active = data;
             s_Building = data;
             try { s_Builders[name](); }
@@ -105,7 +70,7 @@ namespace UnityEngine.SceneManagement
         {
             s_Pending.Clear();
             s_PendingNames.Clear();
-            s_Active = new SceneData("", s_NextHandle++);
+            s_Active = new SceneData();
             s_Building = null;
         }
     }

@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float unscaledTime => s_UnscaledTime;
         public static float unscaledDeltaTime => s_UnscaledDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float realtimeSinceStartup => s_UnscaledTime;
         public static int frameCount => s_FrameCount;
         public static float timeScale
         {
@@ -30,27 +29,20 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public static class Debug
     {
         static readonly object s_Lock = new object();
 
         public static void Log(object message) => Write(LogType.Log, Str(message), "");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, Str(message), "");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, Str(message), "");
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
         public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void DrawRay(Vector3 start, Vector3 dir) => DrawLine(start, start + dir);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) => DrawLine(start, start + dir);
         public static void DrawLine(Vector3 start, Vector3 end) => Console("[draw] " + start + " -> " + end);
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) => DrawLine(start, end);
 
         static string Str(object m) => m == null ? "Null" : (m is Object o && Object.IsNull(o) && !ReferenceEquals(o, null)) ? "null" : m.ToString();
 
@@ -75,8 +67,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -87,13 +78,9 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string identifier { get; set; } = "com.stand.in.brickbreaker";
         public static string productName { get; set; } = "BrickBreaker";
-        public static string version { get; set; } = "1.0";
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isPlaying => true;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
-        public static void Quit() => EngineHost.Quit();
 
         internal static void Raise(string message, string stack, LogType type)
         {

@@ -27,13 +27,10 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) => CallMethod(methodName, false, args);
         public T Call<T>(string methodName, params object[] args) => Convert<T>(CallMethod(methodName, false, args));
-        public void CallStatic(string methodName, params object[] args) => CallMethod(methodName, true, args);
         public T CallStatic<T>(string methodName, params object[] args) => Convert<T>(CallMethod(methodName, true, args));
 
         public T Get<T>(string fieldName) => Convert<T>(Member(fieldName, false, null, false));
-        public void Set<T>(string fieldName, T val) => Member(fieldName, false, Unwrap(val), true);
         public T GetStatic<T>(string fieldName) => Convert<T>(Member(fieldName, true, null, false));
-        public void SetStatic<T>(string fieldName, T val) => Member(fieldName, true, Unwrap(val), true);
 
         public void Dispose() { }
 

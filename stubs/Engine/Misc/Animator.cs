@@ -3,33 +3,24 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
+    public enum AnimatorUpdateMode { Normal = 0, UnscaledTime = 2 }
 
     public class RuntimeAnimatorController : Object { }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
         public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
     }
 
     public class AnimationClip : Object { }
 
-    public sealed class AnimationEvent
-    {
-        public string functionName { get; set; }
-        public float time { get; set; }
-        public int intParameter { get; set; }
-        public float floatParameter { get; set; }
-        public string stringParameter { get; set; }
-    }
+    public sealed class AnimationEvent { }
 
     public struct AnimatorStateInfo
     {
         internal int m_Hash;
         internal float m_Time;
-        public int shortNameHash => m_Hash;
         public float normalizedTime => m_Time;
         public bool IsName(string name) => Animator.StringToHash(name) == m_Hash;
     }
@@ -41,7 +32,6 @@ namespace UnityEngine
         float m_Time;
 
         public AnimatorUpdateMode updateMode { get; set; } = AnimatorUpdateMode.Normal;
-        public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         // FNV-1a, stable across runs
@@ -73,12 +63,7 @@ namespace UnityEngine
         public void StopRecording() { }
 
         public void SetBool(string name, bool value) { m_Params[name] = value; }
-        public bool GetBool(string name) => m_Params.TryGetValue(name, out var v) && v is bool b && b;
         public void SetFloat(string name, float value) { m_Params[name] = value; }
         public float GetFloat(string name) => m_Params.TryGetValue(name, out var v) && v is float f ? f : 0f;
-        public void SetInteger(string name, int value) { m_Params[name] = value; }
-        public int GetInteger(string name) => m_Params.TryGetValue(name, out var v) && v is int i ? i : 0;
-        public void SetTrigger(string name) { m_Params[name] = true; }
-        public void ResetTrigger(string name) { m_Params.Remove(name); }
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float aspect { get => m_Aspect ?? (float)Screen.width / Screen.height; set => m_Aspect = value; }
-        public void ResetAspect() { m_Aspect = null; }
 
         // the first enabled camera tagged "MainCamera"
         public static Camera main
@@ -30,16 +29,6 @@ namespace UnityEngine
             return new Vector3(c.x + (position.x / Screen.width * 2f - 1f) * w,
                                c.y + (position.y / Screen.height * 2f - 1f) * h,
                                c.z + position.z);
-        }
-
-        // z of the result = distance from the camera along its view
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 c = transform.position;
-            float h = orthographicSize, w = h * aspect;
-            return new Vector3(((position.x - c.x) / w + 1f) * 0.5f * Screen.width,
-                               ((position.y - c.y) / h + 1f) * 0.5f * Screen.height,
-                               position.z - c.z);
         }
     }
 }

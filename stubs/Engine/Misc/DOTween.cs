@@ -8,7 +8,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, OutBounce }
+    public enum Ease { Linear = 1, OutQuad, OutBounce }
 
     public abstract class Tween
     {
@@ -100,7 +100,7 @@ namespace DG.Tweening.Core.Easing
             {
                 case Ease.Linear: return t;
                 case Ease.OutBounce: return OutBounce(t);
-                default: return -t * (t - 2f); // OutQuad (also Unset)
+                default: return -t * (t - 2f); // OutQuad (also an unset 0)
             }
         }
 

@@ -32,7 +32,5 @@ namespace UnityEngine
         // stable per machine: MD5 of the machine name, as 32 hex digits
         public static string deviceUniqueIdentifier =>
             s_Id ??= Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
-
-        public static string deviceModel => "StandIn Device";
     }
 }

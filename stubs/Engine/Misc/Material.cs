@@ -26,16 +26,9 @@ namespace UnityEngine
         readonly HashSet<string> m_Keywords = new HashSet<string>();
 
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            m_Keywords.UnionWith(source.m_Keywords);
-        }
 
         public Shader shader { get; set; }
         public void EnableKeyword(string keyword) { m_Keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { m_Keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
     }
 }

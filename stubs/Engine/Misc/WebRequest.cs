@@ -17,7 +17,6 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequest m_Request;
 
-        public UnityWebRequest webRequest => m_Request;
         public override bool isDone => m_Request.isDone;
         public override float progress => m_Request.isDone ? 1f : 0f;
     }

@@ -38,14 +38,6 @@ namespace UnityEngine
         // World-space AABB, from the transform.
         public Bounds bounds => GetBounds();
 
-        public bool OverlapPoint(Vector2 point)
-        {
-            if (Mine().m_Fixture == null || m_Index < 0) return false;
-            Phys.Sync();
-            var p = Phys.ToA(point);
-            return m_Fixture.Body.Enabled && m_Fixture.TestPoint(ref p);
-        }
-
         internal abstract Shape MakeShape(Vector2 scale);   // body-local, Aether units
         internal abstract Bounds GetBounds();
 

@@ -8,20 +8,13 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         static readonly int[] s_Ignore = new int[32];   // per layer: bit set for each ignored layer
         internal static Vector2 s_Gravity;
 
         public static bool queriesStartInColliders { get; set; } = true;
         public static bool queriesHitTriggers { get; set; } = true;
-        public static Vector2 gravity
-        {
-            get => s_Gravity;
-            set { s_Gravity = value; var w = Phys.WorldOrNull; if (w != null) w.Gravity = Phys.ToA(value); }
-        }
 
         // Applies to pairs that meet after the call (as set up at scene start).
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
@@ -110,15 +103,8 @@ namespace UnityEngine
         public Vector2 normal { get; set; }
         public float distance { get; set; }
         public float fraction { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     // The 3D hit type, only declared by a script's field.
-    public struct RaycastHit
-    {
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
-    }
+    public struct RaycastHit { }
 }

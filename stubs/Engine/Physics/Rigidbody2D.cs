@@ -15,10 +15,6 @@ namespace UnityEngine
         [System.NonSerialized] bool m_Want;
         [System.NonSerialized] internal bool m_Dead;
 
-        public float gravityScale { get; set; } = 1f;      // ignored: the world has no gravity
-        public float angularVelocity { get; set; }          // rotation is fixed
-        public bool simulated { get => m_Simulated; set { m_Simulated = value; Apply(); } }
-
         public RigidbodyType2D bodyType
         {
             get => m_BodyType;
@@ -58,7 +54,6 @@ namespace UnityEngine
             get { var link = Link(false); return link != null && link.Live ? Phys.FromA(link.Body.Position) : (Vector2)transform.position; }
             set { transform.position = new Vector3(value.x, value.y, transform.position.z); Link(false)?.Push(true); }
         }
-        public void MovePosition(Vector2 p) => position = p;
 
         // The body, created on first use (only for objects that run).
         internal BodyLink Link(bool create)

@@ -5,8 +5,6 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public sealed class TextGenerator
     {
         internal Func<string> m_Source;
@@ -34,7 +32,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
-        [SerializeField] bool m_RaycastTarget = true;
 
         public static Material defaultGraphicMaterial =>
             s_DefaultMaterial ??= new Material(Shader.Find("UI/Default")) { name = "Default UI Material" };
@@ -42,9 +39,7 @@ namespace UnityEngine.UI
         public virtual Color color { get => m_Color; set { m_Color = value; SetVerticesDirty(); } }
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set { m_Material = value; SetMaterialDirty(); } }
-        public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => transform as RectTransform ?? GetComponent<RectTransform>();
-        public Canvas canvas => GetComponentInParent<Canvas>();
 
         public virtual void SetAllDirty() { SetMaterialDirty(); SetVerticesDirty(); }
         public virtual void SetMaterialDirty() { }
@@ -101,21 +96,13 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        public bool maskable { get; set; } = true;
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] float m_FillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set { m_Sprite = value; SetAllDirty(); } }
-        public Type type { get; set; } = Type.Simple;
-        public float fillAmount { get => m_FillAmount; set { m_FillAmount = Mathf.Clamp01(value); SetVerticesDirty(); } }
 
         // size of the sprite in pixels (the element keeps its size when there is no sprite)
         public virtual void SetNativeSize()
@@ -133,7 +120,6 @@ namespace UnityEngine.UI
 
         public virtual string text { get => m_Text; set { m_Text = value ?? ""; SetVerticesDirty(); } }
         public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
         public TextGenerator cachedTextGenerator => m_Generator ??= new TextGenerator { m_Source = () => m_Text };
 
         // one quad per visible character, laid out on a line
