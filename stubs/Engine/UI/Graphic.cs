@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic, Image and Text (+ UnityEngine.TextGenerator, TextAnchor): state plus a small vertex stream that mesh effects modify.
+// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic, Image and Text (+ UnityEngine.TextGenerator): state plus a small vertex stream that mesh effects modify.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
