@@ -16,7 +16,7 @@ public class JobTests
     // screen x of a world x (camera at 2.5, ortho size 5.4 on 720x1280)
     static int ScreenX(float x) => (int)Math.Round((x - 2.5f) / 3.0375f * 360 + 360);
     // the level numbers the level select shows as playable
-    // the gift, once the time server has answered (the answer comes in real time)
+    // the gift, once the time server has answered
     static string GiftShown(GameRun run)
     {
         string shown = run.Do("show");

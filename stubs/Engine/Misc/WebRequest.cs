@@ -23,9 +23,11 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        // a device's network takes time: an answer is seen no sooner than this much game time after sending
+        // a device's network takes time: an answer is seen this much game time after sending;
+        // frames that run faster than real time wait there for a slower real answer (up to the timeout)
         const float Latency = 0.5f;
         volatile bool m_Done;
+        Task m_Task;
         float m_DueTime;
         Dictionary<string, string> m_Headers;
 
@@ -35,7 +37,15 @@ namespace UnityEngine.Networking
         public string method { get; set; }
         public int timeout { get; set; } = 5;
         public DownloadHandler downloadHandler { get; set; }
-        public bool isDone => m_Done && Time.unscaledTime >= m_DueTime;
+        public bool isDone
+        {
+            get
+            {
+                if (Time.unscaledTime < m_DueTime) return false;
+                m_Task?.Wait();
+                return m_Done;
+            }
+        }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public string error { get; private set; }
@@ -47,7 +57,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             m_DueTime = Time.unscaledTime + Latency;
-            Task.Run(Send);
+            m_Task = Task.Run(Send);
             return new UnityWebRequestAsyncOperation { m_Request = this };
         }
 
