@@ -15,7 +15,6 @@ public class JobTests
     static object Pos(GameRun run, object component) => run.Get(run.Get(component, "transform"), "position");
     // screen x of a world x (camera at 2.5, ortho size 5.4 on 720x1280)
     static int ScreenX(float x) => (int)Math.Round((x - 2.5f) / 3.0375f * 360 + 360);
-    // the level numbers the level select shows as playable
     // the gift, once the time server has answered
     static string GiftShown(GameRun run)
     {
@@ -23,6 +22,7 @@ public class JobTests
         for (int i = 0; i < 20 && !shown.Contains("button Gift/GetItButton"); i++) shown = run.Do("wait 0.5", "show");
         return shown;
     }
+    // the level numbers the level select shows as playable
     static int[] Levels(string shown) => Regex.Matches(shown, @"UnLock/Text: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).OrderBy(n => n).ToArray();
 
     [Fact]

@@ -26,7 +26,6 @@ namespace UnityEngine.Networking
         // a device's network takes time: an answer is seen this much game time after sending;
         // frames that run faster than real time wait there for a slower real answer (up to the timeout)
         const float Latency = 0.5f;
-        volatile bool m_Done;
         Task m_Task;
         float m_DueTime;
         Dictionary<string, string> m_Headers;
@@ -41,9 +40,9 @@ namespace UnityEngine.Networking
         {
             get
             {
-                if (Time.unscaledTime < m_DueTime) return false;
-                m_Task?.Wait();
-                return m_Done;
+                if (m_Task == null || Time.unscaledTime < m_DueTime) return false;
+                m_Task.Wait();
+                return true;
             }
         }
         public bool isNetworkError { get; private set; }
@@ -92,7 +91,6 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = e is TaskCanceledException ? "Request timeout" : e.Message;
             }
-            m_Done = true;
         }
 
         public string GetResponseHeader(string name)
