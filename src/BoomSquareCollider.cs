@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using DG.Tweening;
 using GameData;
 using UnityEngine;
@@ -31,9 +32,17 @@ public class BoomSquareCollider : ChunkCollider
         base.ResetChunk();
     }
 
+    // 爆炸：周围一格（含斜角）还没碎的方块都受 9999 的攻击
     private void ExpChunk()
     {
-
+        List<ChunkCollider> chunks = GameController._instance.mapRoot.BaseColliders;
+        for (int i = 0; i < chunks.Count; i++)
+        {
+            if (!chunks[i].isDestory && Mathf.Abs(chunks[i].Pos_x - Pos_x) <= 1 && Mathf.Abs(chunks[i].Pos_y - Pos_y) <= 1)
+            {
+                chunks[i].OnRaycast(9999);
+            }
+        }
     }
 
     public override void HideThisCollider()

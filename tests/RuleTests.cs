@@ -313,21 +313,22 @@ public class RuleTests
     [Fact]
     public void Tiles_BreakFixedSwitchBoomBarDoubleBallAndVictory()
     {
-        // level 1 replaced by one tile of each kind (local x, y, kind, score)
+        // level 1 replaced by one tile of each kind (local x, y, kind, score); around the boom at (2,9):
+        // fix, switch, a block and a second boom at (3,8) with a block of its own; (0,8) two cells away
         using var run = Battle(r =>
         {
             object builder = r.Get(r.Map, "levelBuilder");
-            ((IList)r.Get(builder, "LevelDBPlist"))[0] = "Rules%{}%0,10,0,3;1,10,1;2,10,2,2;3,10,3,1;" +
+            ((IList)r.Get(builder, "LevelDBPlist"))[0] = "Rules%{}%0,10,0,3;1,10,1;2,10,2,2;2,9,3,1;3,10,0,2;3,8,3,1;4,7,0,2;0,8,0,2;" +
                 "8,10,0,2;8,9,0,2;7,9,0,2;5,4,0,2;8,4,4;8,1,5";
         });
         object gun = Gun(run);
         IList blocks = (IList)run.Get(run.Map, "BaseColliders");
-        Assert.Equal(8, blocks.Count);
-        object a = blocks[0], fix = blocks[1], sw = blocks[2], boom = blocks[3], c1 = blocks[4], c2 = blocks[5], c3 = blocks[6], row = blocks[7];
+        Assert.Equal(12, blocks.Count);
+        object a = blocks[0], fix = blocks[1], sw = blocks[2], boom = blocks[3], far = blocks[7], c1 = blocks[8], c2 = blocks[9], c3 = blocks[10], row = blocks[11];
         int Left() => (int)run.Get("mGameData", "currentSquareCount");
         int Score(object b) => (int)run.Get(b, "Score");
         bool Hidden(object b) => !(bool)run.Get(run.Get(b, "mSprite"), "enabled") && !(bool)run.Get(run.Get(b, "mboxCollier"), "enabled");
-        Assert.Equal(7, Left());                         // the fixed block does not count
+        Assert.Equal(11, Left());                        // the fixed block does not count
         object Shoot(float x, float y, float dx, float dy) =>
             run.Call(gun, "CreateABall2PosByDir", V3(run, x, y), V3(run, dx, dy));
         void Park(object ball)
@@ -344,16 +345,16 @@ public class RuleTests
         Assert.False(Hidden(a));
         run.Call(a, "OnRaycast", 1);
         Assert.True(Hidden(a) && (bool)run.Get(a, "isDestory"));
-        Assert.Equal(6, Left());
+        Assert.Equal(10, Left());
         run.Call(a, "OnRaycast", 1);
-        Assert.Equal(6, Left());
+        Assert.Equal(10, Left());
 
         // the fixed block stays
         ball = Shoot(0.75f, 8.6f, 0, 1);
         Assert.True(FramesUntil(run, () => F(run, run.Get(run.Get(ball, "_rigidbody"), "velocity"), "y") < 0));
         Park(ball);
         Assert.False(Hidden(fix));
-        Assert.Equal(6, Left());
+        Assert.Equal(10, Left());
 
         // a closed switch ignores hits; open it takes them
         run.Call(sw, "SetClose");
@@ -362,8 +363,12 @@ public class RuleTests
         run.Call(sw, "SetClose");
         run.Call(sw, "OnRaycast", 1);
         Assert.Equal(1, Score(sw));
-        run.Call(boom, "OnRaycast", 1);                  // boom breaks like a block
-        Assert.True(Hidden(boom));
+
+        // the boom breaks all around it, the closed switch and the fixed block too, and sets off the second boom
+        run.Call(sw, "SetClose");
+        run.Call(boom, "OnRaycast", 1);
+        for (int i = 1; i < 7; i++) Assert.True(Hidden(blocks[i]));
+        Assert.Equal(2, Score(far));
         Assert.Equal(5, Left());
 
         // the bar hits every block in its column; turned (Direction) every block in its row
@@ -392,7 +397,7 @@ public class RuleTests
         Assert.Equal(1f, F(run, run.Get(sprite, "color"), "g"));
 
         // the last block broken: victory
-        foreach (object b in new[] { sw, c1, c2, c3, row }) run.Call(b, "OnRaycast", 9);
+        foreach (object b in new[] { far, c1, c2, c3, row }) run.Call(b, "OnRaycast", 9);
         Assert.Equal(0, Left());
         Assert.False((bool)run.Get("mGameData", "OnBattle"));
         run.Do("wait 0.6");
