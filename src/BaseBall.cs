@@ -57,6 +57,7 @@ public class BaseBall : MonoBehaviour
     /// </summary>
     private Color hightColor;
     private Color DefineColor;
+    private Vector3 DefineScale;
 
     /// <summary>
     /// 子弹反弹进入的碰撞点
@@ -140,6 +141,7 @@ public class BaseBall : MonoBehaviour
         // With 10 rays and an x extent of 0.45, the spacing is 0.05.
         DistanceBetweenRays = mcollider.bounds.extents.x / (NumOfRays - 1);
         DefineColor = sprite.color;
+        DefineScale = sprite.transform.localScale;
         hightColor = new Color(1, 216 / 255f, 220 / 255f, 1);
 
     }
@@ -172,7 +174,7 @@ public class BaseBall : MonoBehaviour
     }
 
     public void DoubleBuff() {
-        Attack = 1;
+        Attack = 2;
         sprite.transform.localScale = Vector3.one * 0.33f;
         sprite.color = hightColor;
         IsHasDoubleBuff = true;
@@ -182,6 +184,10 @@ public class BaseBall : MonoBehaviour
         goMoveing = false;
         SetMove2placement(false);
         isDestory = false;
+        Attack = 1;
+        sprite.transform.localScale = DefineScale;
+        sprite.color = DefineColor;
+        IsHasDoubleBuff = false;
     }
 
     public void SetDirectionVec2(Vector2 value) {

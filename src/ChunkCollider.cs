@@ -26,9 +26,9 @@ public class ChunkCollider : BaseCollider
     int score = 10;
     public bool isDiamond;
     float H;
-    float S;
-    float B;
-    Color hightColor;
+    float S = 255;
+    float B = 255;
+    Color hightColor = Color.white;
     #region public Attribue
 
 

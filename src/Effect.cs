@@ -15,7 +15,7 @@ public class Effect : MonoBehaviour
 	{
 		if (Time.timeScale < 0.01f)
 		{
-			particleSystem.Simulate(Time.unscaledDeltaTime, restart: true, fixedTimeStep: false);
+			particleSystem.Simulate(Time.unscaledDeltaTime, restart: false, fixedTimeStep: false);
 		}
 	}
 }

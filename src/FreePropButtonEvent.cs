@@ -17,6 +17,10 @@ public class FreePropButtonEvent : MonoBehaviour, IPointerDownHandler, IPointerU
 
     public void OnPointerDown(PointerEventData eventData)
     {
+		if (isMove) 
+		{
+			StopCoroutine(pointDownCorou);
+		}
 		pointDownCorou = StartCoroutine(PointDownMove(new Vector2(adsTrans.localPosition.x, adsTrans.localPosition.y - 10)));
     }
 

@@ -51,6 +51,7 @@ public class RigdiBall : MonoBehaviour
     /// </summary>
     private Color hightColor;
     private Color DefineColor;
+    private Vector3 DefineScale;
 
     /// <summary>
     /// 子弹反弹进入的碰撞点
@@ -104,6 +105,7 @@ public class RigdiBall : MonoBehaviour
         mcollider = GetComponent<Collider2D>();
         _rigidbody = GetComponent<Rigidbody2D>();
         DefineColor = sprite.color;
+        DefineScale = sprite.transform.localScale;
         hightColor = new Color(1, 216 / 255f, 220 / 255f, 1);
         totalCollider = mcollider;
     }
@@ -139,7 +141,7 @@ public class RigdiBall : MonoBehaviour
     }
 
     public void DoubleBuff() {
-        Attack = 1;
+        Attack = 2;
         sprite.transform.localScale = Vector3.one * 0.33f;
         sprite.color = hightColor;
         IsHasDoubleBuff = true;
@@ -149,6 +151,10 @@ public class RigdiBall : MonoBehaviour
         goMoveing = false;
         SetMove2placement(false);
         isDestory = false;
+        Attack = 1;
+        sprite.transform.localScale = DefineScale;
+        sprite.color = DefineColor;
+        IsHasDoubleBuff = false;
     }
 
     public void SetDirectionVec2(Vector2 value) {
@@ -218,7 +224,7 @@ public class RigdiBall : MonoBehaviour
             // centre, and dir is zero or positive when the contact is left of centre.
             var dis = Vector3.Distance(other.contacts[0].point, GameController._instance.mapRoot.shootGun.MovingColliderTrans.position);
             var dir = GameController._instance.mapRoot.shootGun.MovingColliderTrans.position.x - other.contacts[0].point.x;
-            dis = dis / 1 + dis;
+            dis = dis / (1 + dis);
             if (dir >= 0)
             {
                 // Contacts at or below height 1.99 send the ball downward and higher ones send it

@@ -193,19 +193,19 @@ public class SoundManager : MonoBehaviour
 
 	public void PlayPropHeartAudio()
 	{
-		propAudio.clip = propClip;
+		propHeartAudio.clip = propHearyClip;
 		if (isCanPlayAudio)
 		{
-			propAudio.Play();
+			propHeartAudio.Play();
 		}
 	}
 
 	public void PlayPropAudio()
 	{
-		propHeartAudio.clip = propHearyClip;
+		propAudio.clip = propClip;
 		if (isCanPlayAudio)
 		{
-			propHeartAudio.Play();
+			propAudio.Play();
 		}
 	}
 

@@ -110,6 +110,8 @@ public class UIMain : BaseView
                 {
                     GetRewardAfterVadio(false); vedioButton.interactable = true;
                 });
+            else
+                vedioButton.interactable = true;
 
             mGameData.isAlreadyPress = false;
         }, mGameData.speed);
@@ -148,12 +150,14 @@ public class UIMain : BaseView
         GameController._instance.mLogicScheduler.Schedule(() =>
         {
             if (SDKSupervisorDemo._ins.HasVideoADS && SDKSupervisorDemo._ins.ADSPlaying == false)
+            {
                 SDKSupervisorDemo._ins.ShowADS(2, 0, () =>
                 {
                     GetRewardAfterSignIn(2);
                 });
 
-            giftGameBbj.SetActive(false);
+                giftGameBbj.SetActive(false);
+            }
             mGameData.isAlreadyPress = false;
         }, mGameData.speed);
     }
@@ -164,7 +168,7 @@ public class UIMain : BaseView
     public void OnHCTweenForMain(int index)
     {
         TopBox.transform.position = TopBox.Form;
-        BottomBox.transform.position = TopBox.Form;
+        BottomBox.transform.position = BottomBox.Form;
         TopBox.PlayForward();
         BottomBox.PlayForward();
     }
@@ -419,7 +423,7 @@ public class UIMain : BaseView
         {
             SplitTime(dateStr);
             // 和本地值得间隔时间
-            string currentTime = year + "" + mouth + "" + day;
+            string currentTime = year + "/" + mouth + "/" + day;
 
             if (currentTime != mGameData.GiftTime)
             {
@@ -445,7 +449,7 @@ public class UIMain : BaseView
         {
             SplitTime(dateStr);
             // 和本地值得间隔时间
-            string currentTime = year + "" + mouth + "" + day;
+            string currentTime = year + "/" + mouth + "/" + day;
 
             if (currentTime != mGameData.GiftTime)
             {
@@ -474,7 +478,7 @@ public class UIMain : BaseView
     /// </summary>
     public string CaculateGMTTime()
     {
-        System.DateTime currentTime = new System.DateTime(year, mouth, day, hour, min, sec);
+        System.DateTime currentTime = new System.DateTime(year, mouth, day, hour, min, sec, System.DateTimeKind.Utc);
         string gmtTime = ToGMTString(currentTime);
         return gmtTime;
     }

@@ -68,6 +68,10 @@ public class UISettelment : BaseView {
                         propRewardButton.gameObject.SetActive(false);
                     });
                 }
+                else
+                {
+                    mGameData.isAlreadyPress = false;
+                }
             }, mGameData.speed);
 
         });
@@ -222,7 +226,8 @@ public class UISettelment : BaseView {
     }
 
     private void Again() {
-        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Lose", "Click_Restart" });
+        if (successOrFail == 0)
+            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Lose", "Click_Restart" });
         GameController._instance.pm.CloseCurrentPanel();
         GameController._instance.OpenUIBattle();
         if (isNext == false) {

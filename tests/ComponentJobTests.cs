@@ -236,7 +236,18 @@ public class ComponentJobTests
             run.Call("UnityEngine.Object", "DontDestroyOnLoad", web);
             object monitor = Add(run, web, "CommonWorkFlow.WebRequestMonitor");
             var seen = new List<string>();
-            DateTime before = DateTime.UtcNow;
+            // online, a time server whose clock reads past noon
+            var server = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            server.Start();
+            System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + ((System.Net.IPEndPoint)server.LocalEndpoint).Port);
+            if (!offline)
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    using var client = server.AcceptTcpClient();
+                    client.GetStream().Read(new byte[4096]);
+                    client.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nDate: Fri, 18 Dec 2026 15:04:05 GMT\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                    server.Stop();
+                });
             run.Call(monitor, "GetGMTUniversalTime", Del(Cb(run), () => seen.Add("start")),
                 Del(Cb(run, typeof(string)), (string s) => seen.Add(s)), Del(Cb(run), () => seen.Add("error")));
             if (offline)
@@ -251,12 +262,7 @@ public class ComponentJobTests
             object request = run.Get(monitor, "_webRequest");
             Assert.True(SpinWait.SpinUntil(() => (bool)run.Get(request, "isDone"), 10000));
             run.Call("UnityEngine.EngineHost", "Frame");
-            DateTime after = DateTime.UtcNow;
-            Assert.Equal(2, seen.Count);
-            Assert.Matches(@"^\d{4}/\d{1,2}/\d{1,2}/\d{1,2}/\d{1,2}/\d{1,2}$", seen[1]);
-            var expected = new List<string>();
-            for (DateTime s = before.AddTicks(-(before.Ticks % TimeSpan.TicksPerSecond)).AddSeconds(-1); s <= after; s = s.AddSeconds(1)) expected.Add(s.ToString("yyyy/M/d/h/m/s"));
-            Assert.Contains(seen[1], expected);
+            Assert.Equal(new[] { "start", "2026/12/18/15/4/5" }, seen);
         }
     }
 
@@ -297,8 +303,9 @@ public class ComponentJobTests
         Assert.Equal(0f, run.Get(ps, "time"));
         run.Set("UnityEngine.Time", "timeScale", 0f);
         run.Call("UnityEngine.EngineHost", "Frame");
+        run.Call("UnityEngine.EngineHost", "Frame");
         run.Set("UnityEngine.Time", "timeScale", 1f);
-        Assert.Equal(run.Get("UnityEngine.Time", "unscaledDeltaTime"), run.Get(ps, "time"));
+        Assert.Equal(2 * (float)run.Get("UnityEngine.Time", "unscaledDeltaTime"), (float)run.Get(ps, "time"), 4);
 
         // FreePropButtonEvent: pointer down moves Image/ads down 10, up moves it back
         object button = New(run, "FreePropButton", active: false);

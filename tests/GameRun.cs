@@ -117,7 +117,7 @@ public sealed class GameRun : IDisposable
     public System.Collections.IList Balls => (System.Collections.IList)Get(Get(Map, "shootGun"), "_WorldBallsPool");
 
     // the gift day as UIMain keeps it: GMT year, month and day without padding
-    public static string Today { get { DateTime d = DateTime.UtcNow; return "" + d.Year + d.Month + d.Day; } }
+    public static string Today { get { DateTime d = DateTime.UtcNow; return d.Year + "/" + d.Month + "/" + d.Day; } }
 
     // saved data of a player who reached level maxLevel + 1 (every level known) and took the gift on giftTime (today)
     public static Action<GameRun> Saved(int maxLevel, string giftTime = null, int props = 2, bool access = false, Action<GameRun> more = null) => r =>

@@ -76,6 +76,10 @@ public class JobTests
         using (var run = Saved(0, "2000101"))
         {
             Assert.Contains("button Gift/DoubleButton", GiftShown(run));
+            // while another ad plays the gift stays
+            run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", true);
+            Assert.Contains("button Gift/DoubleButton", run.Do("tap DoubleButton", "wait 0.3", "show"));
+            run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", false);
             string shown = run.Do("tap DoubleButton", "wait 0.3", "show");
             Assert.Contains("[AdSDK] cc {\"adType\":2", shown);
             Assert.Contains("text Item0/Text: 4", shown);
@@ -91,6 +95,10 @@ public class JobTests
         using var run = Saved(0);
         string shown = run.Do("show");
         Assert.DoesNotContain("Gift/", shown);
+        // while another ad plays nothing happens, and the button answers again
+        run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", true);
+        run.Do("tap VideoButton", "wait 0.3");
+        run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", false);
         shown = run.Do("tap VideoButton", "wait 0.3", "show");
         Assert.Contains("[AdSDK] cc {\"adType\":2", shown);
         Assert.Contains("open panels: UIMain, UIAwardTip", shown);
@@ -174,10 +182,11 @@ public class JobTests
             var live = ((IEnumerable)run.Get(map, "BaseColliders")).Cast<object>().Where(c => !(bool)run.Get(c, "isDestory")).Select(c => Pos(run, c)).ToList();
             var slopes = live.Where(q => !live.Any(o => F(run, o, "x") == F(run, q, "x") && F(run, o, "y") < F(run, q, "y")))
                 .SelectMany(q => new[] { F(run, q, "x"), -0.24f - F(run, q, "x"), 10.24f - F(run, q, "x") }.Select(x => (x - cx) / (F(run, q, "y") - 2f)))
-                .Where(k => Math.Abs(k) >= 0.25f && Math.Abs(k) <= 0.85f).OrderBy(Math.Abs).DefaultIfEmpty(0.3f);
+                .Where(k => Math.Abs(k) >= 0.1f && Math.Abs(k) <= 0.32f).OrderBy(Math.Abs).DefaultIfEmpty(0.3f);
             float slope = slopes.First();
-            // the paddle sends the ball at slope 2 * (distance of the contact from the paddle's centre)
-            float off = (float)Math.Sqrt(slope * slope / 4 - 0.01f);
+            // the paddle sends the ball at slope d / (1 + d), d the distance of the contact from the paddle's centre
+            float d = Math.Abs(slope) / (1 - Math.Abs(slope));
+            float off = (float)Math.Sqrt(d * d - 0.01f);
             run.Do("drag " + ScreenX(cx - Math.Sign(slope) * off) + " 300");
         }
         string shown = run.Do("release", "wait 0.6", "show");

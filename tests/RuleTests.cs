@@ -387,6 +387,7 @@ public class RuleTests
         Assert.True(FramesUntil(run, () => (bool)run.Get(ball, "IsHasDoubleBuff")));
         object sprite = run.Get(ball, "sprite");
         Assert.Equal(216 / 255f, F(run, run.Get(sprite, "color"), "g"), 3);
+        Assert.Equal(2, (int)run.Get(ball, "Attack"));
         Park(ball);
         run.Set(sprite, "color", Activator.CreateInstance(run.Type("UnityEngine.Color"), 1f, 1f, 1f, 1f));
         run.Call(run.Get(ball, "transform"), "set_position", V3(run, 3.5f, 4.44f));
@@ -395,6 +396,11 @@ public class RuleTests
         Assert.True(FramesUntil(run, () => F(run, run.Call(run.Get(ball, "transform"), "get_position"), "x") > 4.7f));
         Park(ball);
         Assert.Equal(1f, F(run, run.Get(sprite, "color"), "g"));
+        // a new round's ball (BBGun.InitBallList) loses the buff
+        run.Call(ball, "RemoveDoubleBuff");
+        Assert.False((bool)run.Get(ball, "IsHasDoubleBuff"));
+        Assert.Equal(1, (int)run.Get(ball, "Attack"));
+        Assert.Equal(1f, F(run, run.Get(run.Get(sprite, "transform"), "localScale"), "x"));
 
         // the last block broken: victory
         foreach (object b in new[] { far, c1, c2, c3, row }) run.Call(b, "OnRaycast", 9);

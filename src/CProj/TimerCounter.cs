@@ -1,6 +1,6 @@
 /*
  * Measures wall time from construction to each Log call and writes the elapsed milliseconds as a
- * warning tagged with logTag.
+ * warning tagged with logTag, when they reach the threshold.
  */
 using UnityEngine;
 using System;
@@ -25,7 +25,8 @@ namespace CProj
             var endtime = TimeHelper.GetCurrentTime();
             var offset = endtime - orginTime;
             var milliseconds = offset.TotalMilliseconds;
-            Debug.LogWarningFormat("Invoke:{0} 耗时:{1}毫秒", logTag, milliseconds);
+            if (milliseconds >= threshold)
+                Debug.LogWarningFormat("Invoke:{0} 耗时:{1}毫秒", logTag, milliseconds);
         }
     }
 }

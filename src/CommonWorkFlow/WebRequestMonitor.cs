@@ -90,8 +90,8 @@ namespace CommonWorkFlow
 						dt = Convert.ToDateTime (date, usDtfi);     // swith the format from http info 
 
 						// The output is year/month/day/hour/minute/second without zero padding,
-						// and the hour uses the 12-hour h specifier with no AM/PM marker.
-						string result = dt.ToUniversalTime().ToString("yyyy/M/d/h/m/s");	
+						// the hour on the 24-hour clock.
+						string result = dt.ToUniversalTime().ToString("yyyy/M/d/H/m/s");	
 						if (finishWebRequset != null)
 							finishWebRequset (result);
 					}

@@ -50,10 +50,10 @@ namespace CommonWorkFlow.SDKManager
 
 		public void InvokeSDKFunc(string Funcname, params object[] args)
 		{
-			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("com.f.a.b.c.abc");
-			AndroidJavaObject androidJavaObject = androidJavaClass2.CallStatic<AndroidJavaObject>("aa", new object[1]
+			using AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			using AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
+			using AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("com.f.a.b.c.abc");
+			using AndroidJavaObject androidJavaObject = androidJavaClass2.CallStatic<AndroidJavaObject>("aa", new object[1]
 			{
 				@static
 			});

@@ -834,7 +834,7 @@ namespace CommonWorkFlow.SDKManager
             {
                 if ("09BE3F6C0C4D4E4DB76170622FE8DE9C".Equals(certificate.GetSerialNumberString().ToUpper()))
                 {
-                    return true;
+                    return errors == System.Net.Security.SslPolicyErrors.None;
                 }
 
                 return false;
