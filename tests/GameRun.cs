@@ -130,6 +130,15 @@ public sealed class GameRun : IDisposable
 
     public int Lives => (int)Get("mGameData", "currentLives");
     public int Prop(int id) => ((System.Collections.Generic.Dictionary<string, int>)Get("mGameData", "DBPropNums"))[id.ToString()];
+    // taps the button while another ad plays, then lets that ad end; what the tap showed
+    public string TapWhileAnAdPlays(string button, string wait)
+    {
+        object sdk = Get("SDKSupervisorDemo", "_ins");
+        Set(sdk, "ADSPlaying", true);
+        string shown = Do("tap " + button, wait, "show");
+        Set(sdk, "ADSPlaying", false);
+        return shown;
+    }
     public string Pref(string key) => (string)Call("UnityEngine.PlayerPrefs", "GetString", key);
 
     public void Dispose()

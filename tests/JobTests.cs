@@ -77,9 +77,7 @@ public class JobTests
         {
             Assert.Contains("button Gift/DoubleButton", GiftShown(run));
             // while another ad plays the gift stays
-            run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", true);
-            Assert.Contains("button Gift/DoubleButton", run.Do("tap DoubleButton", "wait 0.3", "show"));
-            run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", false);
+            Assert.Contains("button Gift/DoubleButton", run.TapWhileAnAdPlays("DoubleButton", "wait 0.3"));
             string shown = run.Do("tap DoubleButton", "wait 0.3", "show");
             Assert.Contains("[AdSDK] cc {\"adType\":2", shown);
             Assert.Contains("text Item0/Text: 4", shown);
@@ -96,9 +94,7 @@ public class JobTests
         string shown = run.Do("show");
         Assert.DoesNotContain("Gift/", shown);
         // while another ad plays nothing happens, and the button answers again
-        run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", true);
-        run.Do("tap VideoButton", "wait 0.3");
-        run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", false);
+        run.TapWhileAnAdPlays("VideoButton", "wait 0.3");
         shown = run.Do("tap VideoButton", "wait 0.3", "show");
         Assert.Contains("[AdSDK] cc {\"adType\":2", shown);
         Assert.Contains("open panels: UIMain, UIAwardTip", shown);

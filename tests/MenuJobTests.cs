@@ -45,9 +45,7 @@ public class MenuJobTests
         Assert.DoesNotContain("UISettelment", Panels(shown));
         Lose(run);
         // while another ad plays the free props wait, and the button answers again
-        run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", true);
-        run.Do("tap FreePropButton", "wait 1");
-        run.Set(run.Get("SDKSupervisorDemo", "_ins"), "ADSPlaying", false);
+        run.TapWhileAnAdPlays("FreePropButton", "wait 1");
         shown = run.Do("tap FreePropButton", "wait 1", "show");
         Assert.Contains("[AdSDK] cc {\"adType\":2,\"adPlace\":0}", shown);
         Assert.Contains("in battle, lives 5, props: Scattering 3, Clone 3", shown);
