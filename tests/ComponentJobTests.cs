@@ -244,7 +244,12 @@ public class ComponentJobTests
                 System.Threading.Tasks.Task.Run(() =>
                 {
                     using var client = server.AcceptTcpClient();
-                    client.GetStream().Read(new byte[4096]);
+                    // the whole request is read, so closing does not reset the answer
+                    byte[] buffer = new byte[4096];
+                    int got = 0, read;
+                    while (!System.Text.Encoding.ASCII.GetString(buffer, 0, got).Contains("\r\n\r\n")
+                        && (read = client.GetStream().Read(buffer, got, buffer.Length - got)) > 0)
+                        got += read;
                     client.GetStream().Write(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nDate: Fri, 18 Dec 2026 15:04:05 GMT\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
                     server.Stop();
                 });
