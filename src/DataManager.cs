@@ -42,7 +42,7 @@ public class DataManager : MonoBehaviour
 	public static void LoadDateTime()
 	{
 		mGameData.SignInDay = System.DateTime.Now.ToString("yyyy/MM/dd");
-		mGameData._currentDay = ((!(PlayerPrefs.GetString("gameTime") != null) || !(PlayerPrefs.GetString("gameTime") != string.Empty)) ? System.DateTime.Now.ToString("yyyy/MM/dd") : PlayerPrefs.GetString("gameTime"));
+		mGameData._currentDay = ((PlayerPrefs.GetString("gameTime") == null || PlayerPrefs.GetString("gameTime") == string.Empty) ? System.DateTime.Now.ToString("yyyy/MM/dd") : PlayerPrefs.GetString("gameTime"));
 		if (PlayerPrefs.GetString("watchTimes") == null || PlayerPrefs.GetString("watchTimes") == string.Empty || mGameData._currentDay != mGameData.SignInDay)
 		{
 			mGameData.watchADSTimes = 0;
@@ -55,11 +55,7 @@ public class DataManager : MonoBehaviour
 
 	public static void SaveSuccessStars()
 	{
-		if (mGameData.DBJdata.ContainsKey(mGameData.currentLevel.ToString()))
-		{
-			JsonObject jsonObject = mGameData.DBJdata.GetJsonObject(mGameData.currentLevel.ToString());
-		}
-		else
+		if (!mGameData.DBJdata.ContainsKey(mGameData.currentLevel.ToString()))
 		{
 			JsonObject jsonObject = new JsonObject();
 			jsonObject.Add("ID", mGameData.currentLevel);
@@ -77,26 +73,24 @@ public class DataManager : MonoBehaviour
 			for (int i = 0; i < _LevelItems.Count; i++)
 			{
 				JsonObject jsonObject = new JsonObject();
-				int iD = _LevelItems[i].ID;
-				int currentLevel = mGameData.currentLevel;
+				int id = _LevelItems[i].ID;
 				mGameData.MaxLevel = 0;
-				jsonObject.Add("ID", iD);
-				_LevelItems[i].islock = ((_LevelItems[i].ID != 0) ? true : false);
-				mGameData.DBJdata.Add(iD.ToString(), jsonObject);
+				jsonObject.Add("ID", id);
+				_LevelItems[i].islock = _LevelItems[i].ID != 0;
+				mGameData.DBJdata.Add(id.ToString(), jsonObject);
 			}
 			PlayerPrefs.SetString("JdataStar", mGameData.DBJdata.ToString());
 			return;
 		}
 		mGameData.isNewPlayer = false;
-		JsonObject jsonObject2 = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(PlayerPrefs.GetString("JdataStar"));
-		mGameData.DBJdata = jsonObject2;
+		mGameData.DBJdata = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(PlayerPrefs.GetString("JdataStar"));
 		for (int j = 0; j < _LevelItems.Count; j++)
 		{
 			if (!mGameData.DBJdata.ContainsKey(_LevelItems[j].ID.ToString()))
 			{
-				JsonObject jsonObject3 = new JsonObject();
-				jsonObject3.Add("ID", _LevelItems[j].ID);
-				mGameData.DBJdata.Add(string.Empty + _LevelItems[j].ID, jsonObject3);
+				JsonObject jsonObject = new JsonObject();
+				jsonObject.Add("ID", _LevelItems[j].ID);
+				mGameData.DBJdata.Add(string.Empty + _LevelItems[j].ID, jsonObject);
 			}
 			else if (j == _LevelItems[j].ID)
 			{
@@ -118,16 +112,16 @@ public class DataManager : MonoBehaviour
 		mGameData.DBPlayerData["GiftTime"] = mGameData.GiftTime;
 		mGameData.DBPlayerData["aldreadyAccess"] = mGameData.aldreadyAccess;
 		mGameData.DBPlayerData["aldreadySign"] = mGameData.aldreadySign;
-		JsonObject jsonObject = mGameData.DBPlayerData.GetJsonObject("PropDB");
+		JsonObject propDB = mGameData.DBPlayerData.GetJsonObject("PropDB");
 		for (int i = 0; i < mGameData.DBPropNums.Count; i++)
 		{
 			if (mGameData.DBPropNums.ContainsKey(i.ToString()))
 			{
-				jsonObject[i.ToString()] = mGameData.DBPropNums[i.ToString()];
+				propDB[i.ToString()] = mGameData.DBPropNums[i.ToString()];
 			}
 			else
 			{
-				jsonObject.Add(i.ToString(), 0);
+				propDB.Add(i.ToString(), 0);
 			}
 		}
 		PlayerPrefs.SetString("PlayerData", mGameData.DBPlayerData.ToString());
@@ -142,12 +136,12 @@ public class DataManager : MonoBehaviour
 			mGameData.DBPlayerData.Add("GiftTime", string.Empty);
 			mGameData.DBPlayerData.Add("aldreadyAccess", string.Empty);
 			mGameData.DBPlayerData.Add("aldreadySign", true);
-			JsonObject jsonObject = new JsonObject();
+			JsonObject propDB = new JsonObject();
 			for (int i = 0; i < 2; i++)
 			{
 				mGameData.DBPropNums.Add(string.Empty + i, 2);
 			}
-			mGameData.DBPlayerData.Add("PropDB", jsonObject);
+			mGameData.DBPlayerData.Add("PropDB", propDB);
 		}
 		else
 		{
@@ -170,18 +164,18 @@ public class DataManager : MonoBehaviour
 			}
 			if (mGameData.DBPlayerData.ContainsKey("PropDB"))
 			{
-				JsonObject jsonObject2 = mGameData.DBPlayerData.GetJsonObject("PropDB");
+				JsonObject propDB = mGameData.DBPlayerData.GetJsonObject("PropDB");
 				for (int j = 0; j < 2; j++)
 				{
 					int value = 0;
-					if (jsonObject2.ContainsKey(j + string.Empty))
+					if (propDB.ContainsKey(j + string.Empty))
 					{
-						value = jsonObject2.GetInt(j + string.Empty);
+						value = propDB.GetInt(j + string.Empty);
 					}
 					else
 					{
-						jsonObject2.Add(string.Empty + j, 0);
-						mGameData.DBPlayerData["PropDB"] = jsonObject2;
+						propDB.Add(string.Empty + j, 0);
+						mGameData.DBPlayerData["PropDB"] = propDB;
 					}
 					mGameData.DBPropNums.Add(j + string.Empty, value);
 				}
@@ -195,17 +189,13 @@ public class DataManager : MonoBehaviour
 
 	public static void AddPropNum(int ID, int AddNum)
 	{
-		int num = mGameData.DBPropNums[ID.ToString()];
-		num += AddNum;
-		mGameData.DBPropNums[ID.ToString()] = num;
+		mGameData.DBPropNums[ID.ToString()] += AddNum;
 		SavePlayerData();
 	}
 
-	public static void ReducePropNum(int ID, int AddNum)
+	public static void ReducePropNum(int ID, int ReduceNum)
 	{
-		int num = mGameData.DBPropNums[ID.ToString()];
-		num -= AddNum;
-		mGameData.DBPropNums[ID.ToString()] = num;
+		mGameData.DBPropNums[ID.ToString()] -= ReduceNum;
 		SavePlayerData();
 	}
 

@@ -26,12 +26,11 @@ public class LoadingLevelPerfabs : MonoBehaviour
 		for (int i = 0; i < jsonArray.Count; i++)
 		{
 			GameObject gameObject = Object.Instantiate(original, Vector2.zero, Quaternion.identity);
-			LevelItem component = gameObject.GetComponent<LevelItem>();
-			Text unlockText = component.unlockText;
-			unlockText.text = (i + 1).ToString();
-			gameObject.transform.SetParent(base.transform);
+			LevelItem levelItem = gameObject.GetComponent<LevelItem>();
+			levelItem.unlockText.text = (i + 1).ToString();
+			gameObject.transform.SetParent(transform);
 			gameObject.transform.localScale = Vector3.one;
-			mGameData.levelItemlist.Add(component);
+			mGameData.levelItemlist.Add(levelItem);
 		}
 	}
 
@@ -39,19 +38,18 @@ public class LoadingLevelPerfabs : MonoBehaviour
 	{
 		for (int i = 0; i < 2500; i++)
 		{
-			ChunkCollider component = Object.Instantiate(_tileset.Tiles[0], transChunk.transform).GetComponent<ChunkCollider>();
-			component.transform.localPosition = transChunk.transform.position;
-			mGameData.tempLoadingPool.Add(component);
+			ChunkCollider chunk = Object.Instantiate(_tileset.Tiles[0], transChunk.transform).GetComponent<ChunkCollider>();
+			chunk.transform.localPosition = transChunk.transform.position;
+			mGameData.tempLoadingPool.Add(chunk);
 		}
 	}
 
 	private void LoadingLevelItems()
 	{
-		GameObject levelItemPerfab = mGameData.levelItemPerfab;
 		for (int i = 0; i < 6; i++)
 		{
-			HorizontalLayer component = Object.Instantiate(levelItemPerfab, transChunk.transform).GetComponent<HorizontalLayer>();
-			mGameData.tempLoadingLevelItemsPool.Add(component);
+			HorizontalLayer layer = Object.Instantiate(mGameData.levelItemPerfab, transChunk.transform).GetComponent<HorizontalLayer>();
+			mGameData.tempLoadingLevelItemsPool.Add(layer);
 		}
 	}
 }

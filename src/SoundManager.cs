@@ -57,31 +57,31 @@ public class SoundManager : MonoBehaviour
 	private void Awake()
 	{
 		isCanPlayAudio = true;
-		clickAudio = base.gameObject.AddComponent<AudioSource>();
+		clickAudio = gameObject.AddComponent<AudioSource>();
 		clickClip = Resources.Load<AudioClip>("SoundClip/Click");
 		clickAudio.clip = clickClip;
-		brickAudio = base.gameObject.AddComponent<AudioSource>();
+		brickAudio = gameObject.AddComponent<AudioSource>();
 		brickClip = Resources.Load<AudioClip>("SoundClip/Brick");
 		brickAudio.clip = brickClip;
-		rewardAudio = base.gameObject.AddComponent<AudioSource>();
+		rewardAudio = gameObject.AddComponent<AudioSource>();
 		rewardClip = Resources.Load<AudioClip>("SoundClip/Reward");
 		rewardAudio.clip = rewardClip;
-		lostAudio = base.gameObject.AddComponent<AudioSource>();
+		lostAudio = gameObject.AddComponent<AudioSource>();
 		lostClip = Resources.Load<AudioClip>("SoundClip/Lost");
 		lostAudio.clip = lostClip;
-		fireworks1Audio = base.gameObject.AddComponent<AudioSource>();
+		fireworks1Audio = gameObject.AddComponent<AudioSource>();
 		fireworks1Clip = Resources.Load<AudioClip>("SoundClip/fire");
 		fireworks1Audio.clip = fireworks1Clip;
-		fireworks2Audio = base.gameObject.AddComponent<AudioSource>();
+		fireworks2Audio = gameObject.AddComponent<AudioSource>();
 		fireworks2Clip = Resources.Load<AudioClip>("SoundClip/Fireworks2");
 		fireworks2Audio.clip = fireworks2Clip;
-		propAudio = base.gameObject.AddComponent<AudioSource>();
+		propAudio = gameObject.AddComponent<AudioSource>();
 		propClip = Resources.Load<AudioClip>("SoundClip/Prop");
 		propAudio.clip = propClip;
-		propHeartAudio = base.gameObject.AddComponent<AudioSource>();
+		propHeartAudio = gameObject.AddComponent<AudioSource>();
 		propHearyClip = Resources.Load<AudioClip>("SoundClip/Prop2");
 		propHeartAudio.clip = propHearyClip;
-		ChangePanelAudio = base.gameObject.AddComponent<AudioSource>();
+		ChangePanelAudio = gameObject.AddComponent<AudioSource>();
 		ChangePanelClip = Resources.LoadAll<AudioClip>("PanelClip");
 		brickAudio.playOnAwake = false;
 		rewardAudio.playOnAwake = false;
@@ -89,7 +89,7 @@ public class SoundManager : MonoBehaviour
 		fireworks1Audio.playOnAwake = false;
 		fireworks2Audio.playOnAwake = false;
 		propAudio.playOnAwake = false;
-		Object.DontDestroyOnLoad(base.gameObject);
+		DontDestroyOnLoad(gameObject);
 	}
 
 	public void PlayChangePanelAudio(string panelName)

@@ -125,8 +125,4 @@ public class mGameData
 			_currentSignInTimes = value.ToString();
 		}
 	}
-
-	public mGameData()
-	{
-	}
 }

@@ -50,25 +50,22 @@ namespace CommonWorkFlow.SDKManager
 
 		public void InvokeSDKFunc(string Funcname, params object[] args)
 		{
-			using AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			using AndroidJavaObject @static = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity");
-			using AndroidJavaClass androidJavaClass2 = new AndroidJavaClass("com.f.a.b.c.abc");
-			using AndroidJavaObject androidJavaObject = androidJavaClass2.CallStatic<AndroidJavaObject>("aa", new object[1]
-			{
-				@static
-			});
-			androidJavaObject.Call(Funcname, args);
+			using AndroidJavaClass player = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			using AndroidJavaObject currentActivity = player.GetStatic<AndroidJavaObject>("currentActivity");
+			using AndroidJavaClass abcClass = new AndroidJavaClass("com.f.a.b.c.abc");
+			using AndroidJavaObject sdkLogic = abcClass.CallStatic<AndroidJavaObject>("aa", currentActivity);
+			sdkLogic.Call(Funcname, args);
 		}
 
 		public void ReceiveMessage(string json)
 		{
-			JsonObject jsonObject = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(json);
-			string @string = jsonObject.GetString("function");
-			if (_funcCollection.ContainsKey(@string))
+			JsonObject jobj = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(json);
+			string funcName = jobj.GetString("function");
+			if (_funcCollection.ContainsKey(funcName))
 			{
-				if (_funcCollection[@string] != null)
+				if (_funcCollection[funcName] != null)
 				{
-					_funcCollection[@string](jsonObject);
+					_funcCollection[funcName](jobj);
 				}
 				else
 				{
@@ -77,7 +74,7 @@ namespace CommonWorkFlow.SDKManager
 			}
 			else
 			{
-				Debug.LogError("-------------------  没有配置 该方法的回调  " + json + " Funcname " + @string + " _funcCollection " + _funcCollection.Count + " -------------------");
+				Debug.LogError("-------------------  没有配置 该方法的回调  " + json + " Funcname " + funcName + " _funcCollection " + _funcCollection.Count + " -------------------");
 			}
 		}
 	}

@@ -468,7 +468,7 @@ namespace CommonWorkFlow.SDKManager
         {
             if (sdkLogic != null)
             {
-                return sdkLogic.Call<int>("nh"); ;
+                return sdkLogic.Call<int>("nh");
             }
 
             return 0;
@@ -667,7 +667,7 @@ namespace CommonWorkFlow.SDKManager
             {
                 Debug.LogError("get isCommonLog configParams error " + e.Message);
             }
-            return isCommonLog == 1 ? true : false;
+            return isCommonLog == 1;
         }
 
 
