@@ -1,4 +1,4 @@
-// Bezier path component that BaseBall looks up on its object; it carries no behaviour here.
+// Bezier path component that BaseBall looks up on its object; it has no members.
 using UnityEngine;
 
 public class BezierBase : MonoBehaviour

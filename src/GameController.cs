@@ -34,7 +34,7 @@ public class GameController : MonoBehaviour {
         _instance = this;
         purchaser = this.GetComponent<Purchaser>();
         _webRequestMonitor = this.GetComponent<CommonWorkFlow.WebRequestMonitor>();
-        Application.targetFrameRate = TimeHelper.GameIndex;//小于帧率（可解决滑动卡顿问题）
+        Application.targetFrameRate = TimeHelper.LogicFrameRate;//小于帧率（可解决滑动卡顿问题）
         QualitySettings.vSyncCount = 0;
         dataManager = this.GetComponent<DataManager>();
         this.LoadDB();
@@ -58,7 +58,7 @@ public class GameController : MonoBehaviour {
     }
 
     void OnLocalLoop() {
-        mLogicScheduler.OnLoginLoop(mLogicLoopIndex);
+        mLogicScheduler.OnLogicLoop(mLogicLoopIndex);
     }
 
     void LoadDB() {
@@ -94,8 +94,8 @@ public class GameController : MonoBehaviour {
     }
     public void OpenUIAwardTip(int itemNum, Sprite[] ItemSprite, int[] ItemNum)
     {
-        UIAwardTip prefab = this.pm.OpenPanel<UIAwardTip>("UIAwardTip", "Prefab/UI/UIAwardTip", OpenPanelType.Open_NotDisable);
-        prefab.initAwardTip(itemNum, ItemSprite, ItemNum);
+        UIAwardTip awardTip = this.pm.OpenPanel<UIAwardTip>("UIAwardTip", "Prefab/UI/UIAwardTip", OpenPanelType.Open_NotDisable);
+        awardTip.initAwardTip(itemNum, ItemSprite, ItemNum);
     }
 
     public void OpenLevelSelect() {

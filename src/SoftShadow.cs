@@ -61,7 +61,7 @@ public class SoftShadow : Shadow
         }
         List<UIVertex> verts = new List<UIVertex>();
         vh.GetUIVertexStream(verts);
-        int num = verts.Count;                                
+        int originalCount = verts.Count;                                
         Text textsource = GetComponent<Text>();
 
         List<UIVertex> verIn = new List<UIVertex>();
@@ -71,7 +71,7 @@ public class SoftShadow : Shadow
         // earlier by other effects are left untouched.
         if (onlyInitialCharactersDropShadow == true)
         {
-            verIn = verts.GetRange(num - textsource.cachedTextGenerator.characterCountVisible * 6, textsource.cachedTextGenerator.characterCountVisible * 6);
+            verIn = verts.GetRange(originalCount - textsource.cachedTextGenerator.characterCountVisible * 6, textsource.cachedTextGenerator.characterCountVisible * 6);
         }
         else
         {
@@ -110,11 +110,11 @@ public class SoftShadow : Shadow
             verIn.AddRange(verts);
         }
 
-        // Everything before the last num entries is shadow, which is 9 layers of the shadowed
+        // Everything before the last originalCount entries is shadow, which is 9 layers of the shadowed
         // range in either branch, so only shadow verts get uv1 cleared.
         if (textsource.material.shader == Shader.Find("Text Effects/Fancy Text"))
         {             
-            for (int c = 0; c < verIn.Count - num; ++c)
+            for (int c = 0; c < verIn.Count - originalCount; ++c)
             {
                 UIVertex pV = verIn[c];
                 pV.uv1 = new Vector2(0f, 0f);

@@ -1,4 +1,4 @@
-// The rules, branches and error paths the jobs rest on; related cases grouped, one test a group.
+// The rules, branches and error paths the game rests on; related cases grouped, one test a group.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,16 +63,16 @@ public class RuleTests
         s.Schedule(() => ran.Add("f"), 0.1f);
         s.Schedule(() => throw new InvalidOperationException("x"), 0.1f);
         s.Schedule(() => ran.Add("g"), 0.1f);            // runs after the one that threw
-        for (int i = 1; i <= 5; i++) s.OnLoginLoop(i);
+        for (int i = 1; i <= 5; i++) s.OnLogicLoop(i);
         Assert.Empty(ran);                               // 0.1 s is 6 logic frames
-        s.OnLoginLoop(6);
+        s.OnLogicLoop(6);
         Assert.Equal(new[] { "b", "e", "f", "g" }, ran);
 
         // due in the same frame: the first one unschedules the second
         ran.Clear();
         s.Schedule(() => { ran.Add("x"); s.UnSchedule("y"); }, 0.01f, "x");
         s.Schedule(() => ran.Add("y"), 0.01f, "y");
-        s.OnLoginLoop(7);
+        s.OnLogicLoop(7);
         Assert.Equal(new[] { "x" }, ran);
 
         // an action that reschedules itself under its key runs once a frame until unscheduled
@@ -80,10 +80,10 @@ public class RuleTests
         CommonWorkFlow.Callback loop = null;
         loop = () => { n++; s.Schedule(loop, 1f / 60, "loop"); };
         s.Schedule(loop, 1f / 60, "loop");
-        for (int i = 8; i <= 10; i++) s.OnLoginLoop(i);
+        for (int i = 8; i <= 10; i++) s.OnLogicLoop(i);
         Assert.Equal(3, n);
         s.UnSchedule("loop");
-        s.OnLoginLoop(11);
+        s.OnLogicLoop(11);
         Assert.Equal(3, n);
 
         // in the game the logic frames go on while Time.timeScale is 0

@@ -1,6 +1,6 @@
 /*
- * Runs actions once after a delay, counted in logic frames (TimeHelper.GameIndex a second), so it
- * keeps going while Time.timeScale is 0. GameController calls OnLoginLoop every frame.
+ * Runs actions once after a delay, counted in logic frames (TimeHelper.LogicFrameRate a second), so it
+ * keeps going while Time.timeScale is 0. GameController calls OnLogicLoop every frame.
  */
 using System;
 using System.Collections.Generic;
@@ -32,7 +32,7 @@ namespace CProj
                 return;
             if (!string.IsNullOrEmpty(key))
                 this.UnSchedule(key);
-            int frames = Mathf.Max(1, Mathf.RoundToInt(delay * TimeHelper.GameIndex));
+            int frames = Mathf.Max(1, Mathf.RoundToInt(delay * TimeHelper.LogicFrameRate));
             this.mItems.Add(new ScheduleItem { action = action, runIndex = this.mLoopIndex + frames, key = key });
         }
 
@@ -53,7 +53,7 @@ namespace CProj
             }
         }
 
-        public void OnLoginLoop(int loopIndex)
+        public void OnLogicLoop(int loopIndex)
         {
             this.mLoopIndex = loopIndex;
             this.mRunning.Clear();

@@ -7,7 +7,7 @@ namespace CProj
 {
     public static class TimeHelper
     {
-        public const int GameIndex = 60;    //逻辑帧率（每秒帧数）
+        public const int LogicFrameRate = 60;    //逻辑帧率（每秒帧数）
 
         /// <summary>
         /// 时间转为 Unix 时间戳（秒）

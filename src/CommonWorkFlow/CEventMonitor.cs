@@ -51,11 +51,11 @@ namespace CommonWorkFlow
             {
                 // The invocation list is scanned so the same delegate is never added twice under
                 // one key; for example, adding handler A twice leaves a list holding A once.
-                Delegate[] Delegates = _listeners[type].GetInvocationList();
+                Delegate[] delegates = _listeners[type].GetInvocationList();
                 int didx = 0;
-                for (int iLength = Delegates.Length; didx < iLength; didx++)
+                for (int iLength = delegates.Length; didx < iLength; didx++)
                 {
-                    if (listener == Delegates[didx] as ListenerDel<T>)
+                    if (listener == delegates[didx] as ListenerDel<T>)
                     {
                         return;
                     }
@@ -143,18 +143,18 @@ namespace CommonWorkFlow
             AddKeyEventListener(keyName, listener);
         }
 
-        public  void DispatchDBEvent(string keyName, CEventObj CEventObj)
+        public  void DispatchDBEvent(string keyName, CEventObj cEventObj)
         {
             // A null key is a no-op here, because Dictionary.ContainsKey throws
             // ArgumentNullException on null.
             if(keyName == null) return;
 
-            DisPatchEvent(keyName, CEventObj);
+            DisPatchEvent(keyName, cEventObj);
         }
 
-        public  void InvokeDBEvent(string keyName, CEventObj CEventObj)
+        public  void InvokeDBEvent(string keyName, CEventObj cEventObj)
         {
-            InvokeEvent(keyName,CEventObj);
+            InvokeEvent(keyName,cEventObj);
         }
 
         public bool HasDBEventListent(string keyName)
@@ -178,9 +178,5 @@ namespace CommonWorkFlow
         public int PlayerID;
         public string KeyName;
         public Callback EventType0;
-
-        public CEventObj()
-        {
-        }
     }
 }

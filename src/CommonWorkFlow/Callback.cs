@@ -14,11 +14,11 @@ namespace CommonWorkFlow
     public interface IEventMonitor<T>
     {
         bool HasDBEventListent(string keyName);
-        void DispatchDBEvent(string keyName, T CEventObj);
-        void InvokeDBEvent(string keyName, T CEventObj);
+        void DispatchDBEvent(string keyName, T cEventObj);
+        void InvokeDBEvent(string keyName, T cEventObj);
         void AddDBEventListener(string keyName, ListenerDel<T> listener);
         void RemoveDBEventListener(string keyName, ListenerDel<T> listener);
     }
 
-    public delegate void ListenerDel<T>(string keyName, T CEventObj);
+    public delegate void ListenerDel<T>(string keyName, T cEventObj);
 }
