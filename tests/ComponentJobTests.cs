@@ -1,4 +1,4 @@
-// Jobs 17 to 24 of GAME.md: the components and public calls, each run through the code that owns it.
+// The components and public calls, each run through the code that owns it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,47 +37,47 @@ public class ComponentJobTests
         target.GetType().GetMethod(method, args.Select(a => a.GetType()).ToArray()).Invoke(target, args);
 
     [Fact]
-    public void Job17_EventTableAddsOnceReplacesDispatchesInOrderAndDropsEmptiedKeys()
+    public void EventTableAddsOnceReplacesDispatchesInOrderAndDropsEmptiedKeys()
     {
         var m = new CommonFlowEventMonitor();
         var seen = new List<string>();
         ListenerDel<CEventObj> a = (k, o) => seen.Add("a" + k + o.PlayerID), b = (k, o) => seen.Add("b"), c = (k, o) => seen.Add("c");
         var obj = new CEventObj { PlayerID = 7 };
 
-        m.AddDBEventListener("J17", a);
-        m.AddDBEventListener("J17", b);
-        m.AddDBEventListener("J17", a);
-        m.DispatchDBEvent("J17", obj);
-        Assert.Equal(new[] { "aJ177", "b" }, seen);
+        m.AddDBEventListener("key", a);
+        m.AddDBEventListener("key", b);
+        m.AddDBEventListener("key", a);
+        m.DispatchDBEvent("key", obj);
+        Assert.Equal(new[] { "akey7", "b" }, seen);
 
         seen.Clear();
-        m.RemoveDBEventListener("J17", a);
-        m.InvokeDBEvent("J17", obj);
+        m.RemoveDBEventListener("key", a);
+        m.InvokeDBEvent("key", obj);
         Assert.Equal(new[] { "b" }, seen);
 
         seen.Clear();
-        m.AddDBKeyEventListener("J17", c);
-        new CommonFlowEventMonitor().DispatchDBEvent("J17", obj);
+        m.AddDBKeyEventListener("key", c);
+        new CommonFlowEventMonitor().DispatchDBEvent("key", obj);
         Assert.Equal(new[] { "c" }, seen);
 
-        m.RemoveDBEventListener("J17", c);
-        Assert.False(m.HasDBEventListent("J17"));
-        m.DispatchDBEvent("J17", obj);
+        m.RemoveDBEventListener("key", c);
+        Assert.False(m.HasDBEventListent("key"));
+        m.DispatchDBEvent("key", obj);
         m.DispatchDBEvent(null, obj);
-        m.RemoveDBEventListener("J17", c);
+        m.RemoveDBEventListener("key", c);
         Assert.Equal(new[] { "c" }, seen);
 
-        m.AddDBEventListener("J17", a);
-        m.AddDBEventListener("J17", b);
-        CEventMonitor<int>.AddEventListener("J17", (k, n) => seen.Add("int"));
-        m.RemoveDBKeyEventListener("J17");
-        Assert.False(m.HasDBEventListent("J17"));
-        Assert.True(CEventMonitor<int>.HasEventListener("J17"));
-        CEventMonitor<int>.RemoveKeyEventListener("J17");
+        m.AddDBEventListener("key", a);
+        m.AddDBEventListener("key", b);
+        CEventMonitor<int>.AddEventListener("key", (k, n) => seen.Add("int"));
+        m.RemoveDBKeyEventListener("key");
+        Assert.False(m.HasDBEventListent("key"));
+        Assert.True(CEventMonitor<int>.HasEventListener("key"));
+        CEventMonitor<int>.RemoveKeyEventListener("key");
     }
 
     [Fact]
-    public void Job18_BoolFuncCombinesLazilyAndConstValueFuncsAnswer()
+    public void BoolFuncCombinesLazilyAndConstValueFuncsAnswer()
     {
         Func<bool> t = BoolFunc.TRUE, f = BoolFunc.FALSE;
         Assert.True(BoolFunc.True() && BoolFunc.True(t, t) && !BoolFunc.True(t, f));
@@ -107,7 +107,7 @@ public class ComponentJobTests
     }
 
     [Fact]
-    public void Job19_AnimatorHelperPlaysBacksStopsAndForwardsItsAnimationEvents()
+    public void AnimatorHelperPlaysBacksStopsAndForwardsItsAnimationEvents()
     {
         using var run = new GameRun(offline: true);
         object go = New(run, "Anim");
@@ -155,7 +155,7 @@ public class ComponentJobTests
     }
 
     [Fact]
-    public void Job20_SoftShadowAndOutlineCopyTheGlyphsAtTheirOffsetsAndFancyTextClearsUv1()
+    public void SoftShadowAndOutlineCopyTheGlyphsAtTheirOffsetsAndFancyTextClearsUv1()
     {
         using var run = new GameRun(offline: true);
         Type vt = run.Type("UnityEngine.UIVertex");
@@ -209,14 +209,14 @@ public class ComponentJobTests
     }
 
     [Fact]
-    public void Job21_TimerCounterWarnsTheMillisecondsSinceItStartedWithItsTag()
+    public void TimerCounterWarnsTheMillisecondsSinceItStartedWithItsTag()
     {
         using var run = new GameRun(offline: true);
-        object counter = Activator.CreateInstance(run.Type("CProj.TimerCounter"), "J21", 0f);
+        object counter = Activator.CreateInstance(run.Type("CProj.TimerCounter"), "tag", 0f);
         double Logged()
         {
             run.Call(counter, "Log");
-            var all = Regex.Matches(run.Output, @"\[warning\] Invoke:J21 耗时:([\d.,]+)毫秒");
+            var all = Regex.Matches(run.Output, @"\[warning\] Invoke:tag 耗时:([\d.,]+)毫秒");
             return double.Parse(all[^1].Groups[1].Value, CultureInfo.CurrentCulture);
         }
         Thread.Sleep(60);
@@ -227,7 +227,7 @@ public class ComponentJobTests
     }
 
     [Fact]
-    public void Job22_GmtTimeComesFromTheDateHeaderOnlineAndErrsOffline()
+    public void GmtTimeComesFromTheDateHeaderOnlineAndErrsOffline()
     {
         foreach (bool offline in new[] { false, true })
         {
@@ -272,7 +272,7 @@ public class ComponentJobTests
     }
 
     [Fact]
-    public void Job23_SmallComponentsHideSimulateMoveFallAndAdaptTheCamera()
+    public void SmallComponentsHideSimulateMoveFallAndAdaptTheCamera()
     {
         using var run = new GameRun(offline: true);
         run.Call("UnityEngine.Screen", "SetResolution", 720, 1520, true);
@@ -348,7 +348,7 @@ public class ComponentJobTests
     }
 
     [Fact]
-    public void Job24_SdkHelpersHashEncodeWrapAndCountReturnDays()
+    public void SdkHelpersHashEncodeWrapAndCountReturnDays()
     {
         string Day(int ago) => DateTime.Now.AddDays(-ago).ToString("yyyyMMdd");
         using var run = new GameRun(offline: true, beforeStart: r => r.Call("UnityEngine.PlayerPrefs", "SetString", "birthDay", Day(3)));

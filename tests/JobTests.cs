@@ -1,4 +1,5 @@
-// One test a job of GAME.md, each through the game as the host joins it.
+// The player's tasks from the start (loading, daily gift, menu video, start button, level select,
+// battle, prop buttons, pause), each through the game as the host joins it.
 using System;
 using System.Collections;
 using System.Linq;
@@ -26,7 +27,7 @@ public class JobTests
     static int[] Levels(string shown) => Regex.Matches(shown, @"UnLock/Text: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).OrderBy(n => n).ToArray();
 
     [Fact]
-    public void Job01_StartReachesTheMainMenuOverTheStartScreen()
+    public void StartReachesTheMainMenuOverTheStartScreen()
     {
         using var run = new GameRun(beforeStart: r => r.Call("UnityEngine.PlayerPrefs", "SetString", "PlayerData",
             "{\"MaxLevel\":0,\"GiftTime\":\"" + Today + "\",\"aldreadyAccess\":false,\"aldreadySign\":true,\"PropDB\":{\"0\":7,\"1\":9}}"));
@@ -59,7 +60,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job02_DailyGiftOnANewGmtDay()
+    public void DailyGiftOnANewGmtDay()
     {
         // first start ever: the gift shows; GET IT gives 2 and 2
         using (var run = new GameRun().ToMainMenu())
@@ -88,7 +89,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job03_MainMenuVideoGivesOneOfEachProp()
+    public void MainMenuVideoGivesOneOfEachProp()
     {
         using var run = Saved(0);
         string shown = run.Do("show");
@@ -105,7 +106,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job04_StartButtonPlaysTheHighestUnlockedLevel()
+    public void StartButtonPlaysTheHighestUnlockedLevel()
     {
         using var run = Saved(3);
         string shown = run.Do("tap StartButton", "wait 0.5", "show");
@@ -117,7 +118,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job05_LevelSelectScrollsReusedRowsAndPlaysAnUnlockedLevel()
+    public void LevelSelectScrollsReusedRowsAndPlaysAnUnlockedLevel()
     {
         using var run = Saved(13);
         string shown = run.Do("tap LevelSelectButton", "wait 0.5", "show");
@@ -145,7 +146,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job06_BattleIsWonByKeepingTheBallUp()
+    public void BattleIsWonByKeepingTheBallUp()
     {
         using var run = Saved(0);
         run.Do("tap StartButton", "wait 0.5");
@@ -193,7 +194,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job07_PropButtonsSpendPropsThenOpenTheShop()
+    public void PropButtonsSpendPropsThenOpenTheShop()
     {
         using var run = Saved(0);
         run.Do("tap StartButton", "wait 0.5", "touch 360 300", "release", "wait 0.2");
@@ -218,7 +219,7 @@ public class JobTests
     }
 
     [Fact]
-    public void Job08_PauseStopsTimeAndOffersContinueHomeAndAgain()
+    public void PauseStopsTimeAndOffersContinueHomeAndAgain()
     {
         using var run = Saved(0);
         run.Do("tap StartButton", "wait 0.5", "touch 360 300", "release", "wait 0.2");

@@ -1,4 +1,4 @@
-// Jobs 9 to 16 of GAME.md (settlement, shop, sound, control modes, rating, saving, SDK, BT cheat),
+// Settlement, shop, sound, control modes, rating, saving, SDK and the BT cheat,
 // each through the game as the host joins it.
 using System;
 using System.Collections;
@@ -33,7 +33,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job09_SettlementAgainFreePropsNextAndHome()
+    public void SettlementAgainFreePropsNextAndHome()
     {
         using var run = new GameRun(beforeStart: Saved(0));
         run.ToMainMenu().Do("tap StartButton", "wait 1");
@@ -63,7 +63,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job10_ShopVideoAdRemovalCountAndStatement()
+    public void ShopVideoAdRemovalCountAndStatement()
     {
         using var run = new GameRun(beforeStart: Saved(0));
         string shown = run.ToMainMenu().Do("tap Shop", "wait 0.5", "tap VideoPropsButton", "wait 0.5", "show");
@@ -88,7 +88,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job11_SoundOffSilencesClicksAndPanelSoundsUntilOn()
+    public void SoundOffSilencesClicksAndPanelSoundsUntilOn()
     {
         using var run = new GameRun(beforeStart: Saved(0));
         Assert.Contains("[audio] shcklnch", run.ToMainMenu().Output);
@@ -103,7 +103,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job12_ControlModesDragAnywhereOrOnlyOnThePaddleArea()
+    public void ControlModesDragAnywhereOrOnlyOnThePaddleArea()
     {
         using var run = new GameRun(beforeStart: Saved(0));
         run.ToMainMenu().Do("tap Star", "wait 0.5", "tap PaddleAreaButton", "tap CloseOperationButton", "tap StartButton", "wait 1");
@@ -119,7 +119,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job13_RatingPanelOnceFiveStarsOrSuggestion()
+    public void RatingPanelOnceFiveStarsOrSuggestion()
     {
         using (var run = new GameRun(beforeStart: Saved(4)))
         {
@@ -150,7 +150,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job14_SavedDataKeptAcrossRestartsAndQuitSavesTheDay()
+    public void SavedDataKeptAcrossRestartsAndQuitSavesTheDay()
     {
         string prefs;
         using (var first = new GameRun())
@@ -178,7 +178,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job15_AdsAnalyticsAndAppLifecycleThroughTheSdk()
+    public void AdsAnalyticsAndAppLifecycleThroughTheSdk()
     {
         string threeDaysAgo = DateTime.Now.AddDays(-3).ToString("yyyyMMdd");
         using (var run = new GameRun(beforeStart: Saved(11, more: r => r.Call("UnityEngine.PlayerPrefs", "SetString", "birthDay", threeDaysAgo))))
@@ -210,7 +210,7 @@ public class MenuJobTests
     }
 
     [Fact]
-    public void Job16_BtCheatStaysRefusedWhenTheConfigServerFails()
+    public void BtCheatStaysRefusedWhenTheConfigServerFails()
     {
         string storage = Path.Combine(Path.GetTempPath(), "sd-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(storage, "fy_bt"));
