@@ -164,7 +164,6 @@ public class BaseBall : MonoBehaviour
         totalCollider = mcollider;
         SetMove2placement(false);
         isDestory = false;
-        totalCollider = mcollider;
         CurrentForce = MovingForce;
     }
     public void StopMoving()
@@ -194,8 +193,8 @@ public class BaseBall : MonoBehaviour
         // Rotates the ball so its local up axis points along value, then reads the world-space up
         // back as the direction. The stored vector is therefore unit length whatever length value
         // had.
-        Vector3 temp = Quaternion.FromToRotation(Vector3.up, value.normalized).eulerAngles;
-        transform.localRotation = Quaternion.Euler(temp);
+        Vector3 euler = Quaternion.FromToRotation(Vector3.up, value.normalized).eulerAngles;
+        transform.localRotation = Quaternion.Euler(euler);
         DirectionVec2 = transform.TransformDirection(Vector3.up);
     }
 
@@ -227,8 +226,7 @@ public class BaseBall : MonoBehaviour
         // Casting happens only while launched and not heading back to the drop point, so a
         // bottom-wall hit that sets move2placement stops it.
         if (goMoveing && !move2placement) {
-            bool israycast = OnRaycasting();
-            if (!israycast) {
+            if (!OnRaycasting()) {
                 if (hasRefPoint)
                 {
                     hasRefPoint = false;

@@ -119,7 +119,7 @@ public class ChunkCollider : BaseCollider
         {
 
             DesScore = 0;
-            totalColor = new HSBColor(((float)H) / 359f, ((float)S) / 255, ((float)B) / 255).ToColor();
+            totalColor = new HSBColor(H / 359f, S / 255, B / 255).ToColor();
             H += 5;
             H = Mathf.Clamp(H, 277.0f, 353.0f);
             mSprite.color = totalColor;

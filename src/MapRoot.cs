@@ -63,30 +63,30 @@ public class MapRoot : MonoBehaviour {
     }
 
     IEnumerator Start() {
-        base.StartCoroutine(BackGroundPlayBall());
+        StartCoroutine(BackGroundPlayBall());
         this._tileLevelTran = this.levelBuilder.TileLevelParent.transform;
-        base.StartCoroutine(shootGun.BBGunStart());
+        StartCoroutine(shootGun.BBGunStart());
 
         yield return new WaitForSeconds(0.1f);
         for (int i = 0; i < 1; i++)
         {
-            GameObject Squarepool = Instantiate(AddHeardObj, PropPool);
-            Squarepool.transform.position = Vector3.one * -4;
-            propAddtionQueue.Enqueue(Squarepool.GetComponent<AdditionCollider>());
+            GameObject propObj = Instantiate(AddHeardObj, PropPool);
+            propObj.transform.position = Vector3.one * -4;
+            propAddtionQueue.Enqueue(propObj.GetComponent<AdditionCollider>());
         }
         yield return new WaitForSeconds(0.1f);
         for (int i = 0; i < 1; i++)
         {
-            GameObject Squarepool = Instantiate(ScatteringObj, PropPool);
-            Squarepool.transform.position = Vector3.one * -4;
-            propScatteringQueue.Enqueue(Squarepool.GetComponent<AdditionCollider>());
+            GameObject propObj = Instantiate(ScatteringObj, PropPool);
+            propObj.transform.position = Vector3.one * -4;
+            propScatteringQueue.Enqueue(propObj.GetComponent<AdditionCollider>());
         }
         yield return new WaitForSeconds(0.1f);
         for (int i = 0; i < 1; i++)
         {
-            GameObject Squarepool = Instantiate(SplitingObj, PropPool);
-            Squarepool.transform.position = Vector3.one * -4;
-            propSplitingQueue.Enqueue(Squarepool.GetComponent<AdditionCollider>());
+            GameObject propObj = Instantiate(SplitingObj, PropPool);
+            propObj.transform.position = Vector3.one * -4;
+            propSplitingQueue.Enqueue(propObj.GetComponent<AdditionCollider>());
         }
 
     }
@@ -368,19 +368,19 @@ public class MapRoot : MonoBehaviour {
 
     IEnumerator BackGroundPlayBall() {
         #region 读取游戏开始界面的Json
-        byte[] Ttbytes = Resources.Load<TextAsset>("config/StartSceen").bytes;
-        string str = System.Text.Encoding.Default.GetString(Ttbytes);
-        string[] strss = str.Split('%');
-        JsonObject jsonObject = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(strss[1]);
+        byte[] bytes = Resources.Load<TextAsset>("config/StartSceen").bytes;
+        string text = System.Text.Encoding.Default.GetString(bytes);
+        string[] parts = text.Split('%');
+        JsonObject jsonObject = SimpleJson.SimpleJson.DeserializeObject<JsonObject>(parts[1]);
         #endregion
         yield return new WaitForSeconds(0.05f);
         this.isLoadingFinish = false;
-        this.levelBuilder.LoadLevelUsingStr(strss[2], () => {
+        this.levelBuilder.LoadLevelUsingStr(parts[2], () => {
             this._baseColliders = this.levelBuilder._AllChunkSqueue;
             CreateBall();
             this.isLoadingFinish = true;
         });
-        this._tileLevelTran.transform.position = new Vector3(_tileLevelTran.transform.position.x, 3.94f,0.0f);
+        this._tileLevelTran.position = new Vector3(_tileLevelTran.position.x, 3.94f,0.0f);
     }
 
     public void ShowAndHide(int index, Callback Call = null) {
@@ -414,7 +414,7 @@ public class MapRoot : MonoBehaviour {
                     Call();
                 break;
             case 1:
-                base.StartCoroutine(BackGroundPlayBall());
+                StartCoroutine(BackGroundPlayBall());
                 mainBottmWall.SetActive(true);//添加底部碰撞               
                 break;
         }

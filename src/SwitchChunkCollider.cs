@@ -6,12 +6,12 @@ public class SwitchChunkCollider : ChunkCollider
     public bool isClosed;
     private bool totalClosed;
     Animator animator;
-    private SpriteRenderer sp1;
+    private SpriteRenderer lSprite;
     public override void Awake()
     {
         squareType = ColliderSquareType.Switch;
         base.Awake();
-        sp1 = mSprite.transform.Find("lSprite").GetComponent<SpriteRenderer>();
+        lSprite = mSprite.transform.Find("lSprite").GetComponent<SpriteRenderer>();
         animator = mSprite.GetComponent<Animator>();
         totalClosed = isClosed;
         CloseAction();
@@ -53,7 +53,7 @@ public class SwitchChunkCollider : ChunkCollider
         base.ResetChunk();
         isClosed = totalClosed;
         CloseAction();
-        sp1.enabled = true;
+        lSprite.enabled = true;
     }
 
     public override void OnRaycast(int atk)
@@ -63,7 +63,7 @@ public class SwitchChunkCollider : ChunkCollider
         if (atk == 9999)
         {
             base.OnRaycast(atk);
-            sp1.enabled = false;
+            lSprite.enabled = false;
         }
 
         if (isClosed)
@@ -72,20 +72,20 @@ public class SwitchChunkCollider : ChunkCollider
         base.OnRaycast(atk);
         if (Score <= 0)
         {
-            sp1.enabled = false;
+            lSprite.enabled = false;
         }
     }
 
     public override void HideThisCollider()
     {
         base.HideThisCollider();
-        sp1.enabled = false;
+        lSprite.enabled = false;
 
     }
 
     public override void ShowThisCollider()
     {
         base.ShowThisCollider();
-        sp1.enabled = true;
+        lSprite.enabled = true;
     }
 }
