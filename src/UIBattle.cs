@@ -97,7 +97,7 @@ public class UIBattle : BaseView
         SoundManager.Instance.PlayClickButtonAudio();
         if (mGameData.DBPropNums[((int)ProportFormPool.Scattering) + string.Empty] <= 0)
         {
-            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Gaming_NoProp" });
+            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Gaming_NoProp");
             SDKSupervisorDemo._ins.RemoveADS();
             propGameObj.SetActive(false);
             Time.timeScale = 0;
@@ -121,7 +121,7 @@ public class UIBattle : BaseView
         SoundManager.Instance.PlayClickButtonAudio();
         if (mGameData.DBPropNums[((int)ProportFormPool.Clone) + string.Empty] <= 0)
         {
-            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Gaming_NoProp" });
+            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Gaming_NoProp");
             SDKSupervisorDemo._ins.RemoveADS();
             propGameObj.SetActive(false);
             Time.timeScale = 0;

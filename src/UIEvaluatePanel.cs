@@ -40,7 +40,7 @@ public class UIEvaluatePanel : BaseView
             mGameData.isAlreadyPress = true;
             GameController._instance.mLogicScheduler.Schedule(delegate
             {
-                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_NextTime", mGameData.MaxLevel.ToString() });
+                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_NextTime", mGameData.MaxLevel.ToString());
                 suggestObj.SetActive(false);
                 GameController._instance.pm.CloseCurrentPanel();
                 mGameData.isAlreadyPress = false;
@@ -56,7 +56,7 @@ public class UIEvaluatePanel : BaseView
             {
                 if(startCount == 4)
                 {
-                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_ToGP", mGameData.MaxLevel.ToString() });
+                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_ToGP", mGameData.MaxLevel.ToString());
                     GameController._instance.pm.CloseCurrentPanel();
                     DataManager.AddPropNum((int)ProportFormPool.Clone, 20);
                     _uiMain.OnOneAwardTips((int)ProportFormPool.Clone, _uiMain.propSprite[(int)ProportFormPool.Clone], 20);
@@ -66,8 +66,8 @@ public class UIEvaluatePanel : BaseView
                 }
                 else
                 {
-                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_Suggest", mGameData.MaxLevel.ToString() });
-                    assetGameObj.gameObject.SetActive(false);
+                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_Suggest", mGameData.MaxLevel.ToString());
+                    assetGameObj.SetActive(false);
                     suggestObj.SetActive(true);
                 }
                 mGameData.isAlreadyPress = false;
@@ -81,8 +81,8 @@ public class UIEvaluatePanel : BaseView
             mGameData.isAlreadyPress = true;
             GameController._instance.mLogicScheduler.Schedule(delegate
              {
-                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_Close", mGameData.MaxLevel.ToString() });
-                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_Star_" + 0, mGameData.MaxLevel.ToString() });
+                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_Close", mGameData.MaxLevel.ToString());
+                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_Star_" + 0, mGameData.MaxLevel.ToString());
                 suggestObj.SetActive(false);
                 GameController._instance.pm.CloseCurrentPanel();
                 mGameData.isAlreadyPress = false;
@@ -96,7 +96,7 @@ public class UIEvaluatePanel : BaseView
             mGameData.isAlreadyPress = true;
             GameController._instance.mLogicScheduler.Schedule(delegate
             {
-                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_Send", mGameData.MaxLevel.ToString() });
+                CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_Send", mGameData.MaxLevel.ToString());
                 mGameData.aldreadyAccess = true;
                 suggestObj.SetActive(false);
                 GameController._instance.pm.CloseCurrentPanel();
@@ -136,8 +136,8 @@ public class UIEvaluatePanel : BaseView
 
     void ReStartStarsButton()
     {
-        assetGameObj.gameObject.SetActive(true);
-        suggestObj.gameObject.SetActive(false);
+        assetGameObj.SetActive(true);
+        suggestObj.SetActive(false);
         m_ButControl = true;
         m_ContentText.sprite = contentTextSprite[0];
         m_ContentText.SetNativeSize();
@@ -165,7 +165,7 @@ public class UIEvaluatePanel : BaseView
         {
             return;
         }
-        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, new string[] { "Evaluate_Event", "Click_Star_" + (index + 1), mGameData.MaxLevel.ToString() });
+        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(-1, "Evaluate_Event", "Click_Star_" + (index + 1), mGameData.MaxLevel.ToString());
         GameController._instance.mLogicScheduler.UnSchedule("time");
         startCount = index;
         m_DelayClose = null;

@@ -94,14 +94,14 @@ public class UILevelSelect : BaseView
     private void initUILevel()
     {
         int itembdCount = GameController._instance.mapRoot.levelBuilder.levelItemDB.Count;
-        int num = 0;
+        int rowCount = 0;
         List<int> tempList = new List<int>();
         if (itembdCount % 4 != 0)
         {
-            num++;
+            rowCount++;
         }
-        num += ((itembdCount - (itembdCount % 4)) / 4);
-        for (int i = 0; i < num; i++)
+        rowCount += ((itembdCount - (itembdCount % 4)) / 4);
+        for (int i = 0; i < rowCount; i++)
         {
             tempList.Add(i);
         }

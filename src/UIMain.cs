@@ -363,9 +363,9 @@ public class UIMain : BaseView
     /// </summary>
     public void OnOneAwardTips(int itemNum, Sprite ItemSprite, int ItemNum)
     {
-        Sprite[] Sprites = { ItemSprite };
-        int[] tem = { ItemNum };
-        GameController._instance.OpenUIAwardTip(itemNum, Sprites, tem);
+        Sprite[] sprites = { ItemSprite };
+        int[] amounts = { ItemNum };
+        GameController._instance.OpenUIAwardTip(itemNum, sprites, amounts);
     }
 
     public void OnTwoAwardTips(int itemNum, Sprite[] mSprite, int[] tempInt)
@@ -393,8 +393,8 @@ public class UIMain : BaseView
 
     private void GetReward(int ItemNum, int ItemNum2, int ItemNum3)
     {
-        DataManager.AddPropNum(0, ItemNum);//自动消除帮助
-        DataManager.AddPropNum(1, ItemNum2);//炸弹道具
+        DataManager.AddPropNum((int)ProportFormPool.Scattering, ItemNum);//自动消除帮助
+        DataManager.AddPropNum((int)ProportFormPool.Clone, ItemNum2);//炸弹道具
         if (ItemNum3 != 0)
         {
             mGameData.currentLives += ItemNum3;

@@ -46,11 +46,11 @@ public class UISettelment : BaseView {
             GameController._instance.mLogicScheduler.Schedule(() => {
                 if (successOrFail == 1)
                 {
-                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_LevelFinsh", "Click_FreeProp" });
+                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_LevelFinsh", "Click_FreeProp");
                 }
                 else if (successOrFail == 0)
                 {
-                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Lose", "Click_FreeProp" });
+                    CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_Lose", "Click_FreeProp");
                 }
 
                 GameController._instance.mLogicScheduler.UnSchedule("LoopAdsButtonState");
@@ -85,7 +85,7 @@ public class UISettelment : BaseView {
     private void OnNextButtonClick() {
         if (mGameData.isAlreadyPress)
             return;
-        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_LevelFinsh", "Click_Next" });
+        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_LevelFinsh", "Click_Next");
         mGameData.isAlreadyPress = true;
         GameController._instance.mLogicScheduler.Schedule(() => {
             GameController._instance.mLogicScheduler.UnSchedule("LoopAdsButtonState");
@@ -227,7 +227,7 @@ public class UISettelment : BaseView {
 
     private void Again() {
         if (successOrFail == 0)
-            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Lose", "Click_Restart" });
+            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_Lose", "Click_Restart");
         GameController._instance.pm.CloseCurrentPanel();
         GameController._instance.OpenUIBattle();
         if (isNext == false) {
@@ -259,11 +259,11 @@ public class UISettelment : BaseView {
         GameController._instance.mLogicScheduler.UnSchedule("LoopAdsButtonState");
         if (successOrFail == 1)
         {
-            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_LevelFinsh", "Click_MainMenu" });
+            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_LevelFinsh", "Click_MainMenu");
         }
         else if (successOrFail == 0)
         {
-            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Lose", "Click_MainMenu" });
+            CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_Lose", "Click_MainMenu");
         }
         if (mGameData.MaxLevel > 11&& SDKSupervisorDemo._ins.HasScreenADS&&!SDKSupervisorDemo._ins.ADSPlaying) {
             SDKSupervisorDemo._ins.ShowADS(1, 0);
@@ -293,8 +293,7 @@ public class UISettelment : BaseView {
 
     public void LoopAdsButtonState()
     {
-        var showADS = SDKSupervisorDemo._ins.HasVideoADS;
-        if (showADS)
+        if (SDKSupervisorDemo._ins.HasVideoADS)
         {
             propRewardButton.interactable = true;
             for (int i = 0; i < propRewardImages.Length; i++)

@@ -39,7 +39,7 @@ public class UISetting : BaseView {
     private void OnContinueButtonClick() {
         if (mGameData.isAlreadyPress)
             return;
-        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Pause", "Click_Continue" });
+        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_Pause", "Click_Continue");
         if(SDKSupervisorDemo._ins.HasBanner&&!SDKSupervisorDemo._ins.ADSPlaying)
         {
             SDKSupervisorDemo._ins.ShowADS(0, 0);
@@ -66,7 +66,7 @@ public class UISetting : BaseView {
     private void OnBackHomeButtonClick() {
         if (mGameData.isAlreadyPress)
             return;
-        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Pause", "Click_MainMenu" });
+        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_Pause", "Click_MainMenu");
         mGameData.isAlreadyPress = true;
         GameController._instance.mLogicScheduler.Schedule(() => {
             if (mGameData.MaxLevel > 11&& SDKSupervisorDemo._ins.HasScreenADS && !SDKSupervisorDemo._ins.ADSPlaying) {
@@ -82,7 +82,7 @@ public class UISetting : BaseView {
     private void OnAgainButtonClick() {
         if (mGameData.isAlreadyPress)
             return;
-        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, new string[] { "GamingAfter15_Pause", "Click_Restart" });
+        CommonWorkFlow.SDKManager.SDKSupervisor.GADesignEvent(15, "GamingAfter15_Pause", "Click_Restart");
         mGameData.isAlreadyPress = true;
         GameController._instance.mLogicScheduler.Schedule(() => {
             if (mGameData.MaxLevel > 11&& SDKSupervisorDemo._ins.HasScreenADS && !SDKSupervisorDemo._ins.ADSPlaying) {

@@ -358,8 +358,8 @@ public class UIShop : BaseView
                         Debug.LogError("callback is running");
                         // Grants 3 of prop 0 and 3 of prop 1, shows both in one popup with an
                         // entry count of 2, then unlocks the button.
-                        DataManager.AddPropNum(0, 3);
-                        DataManager.AddPropNum(1, 3);
+                        DataManager.AddPropNum((int)ProportFormPool.Scattering, 3);
+                        DataManager.AddPropNum((int)ProportFormPool.Clone, 3);
                         OnTwoAwardTips(2, ItemSprite[0].sprite, ItemSprite[1].sprite, 3, 3);
                         shopItem[0].interactable = true;
 
@@ -426,9 +426,9 @@ public class UIShop : BaseView
     /// </summary>
     public void OnOneAwardTips(int itemNum, Sprite ItemSprite, int ItemNum)
     {
-        Sprite[] s = { ItemSprite };
-        int[] num = { ItemNum };
-        GameController._instance.OpenUIAwardTip(itemNum, s, num);
+        Sprite[] sprites = { ItemSprite };
+        int[] amounts = { ItemNum };
+        GameController._instance.OpenUIAwardTip(itemNum, sprites, amounts);
     }
 
     /// <summary>
@@ -437,9 +437,9 @@ public class UIShop : BaseView
     /// </summary>
     public void OnTwoAwardTips(int itemNum, Sprite ItemSprite, Sprite ItemSprite2, int ItemNum, int ItemNum2)
     {
-        Sprite[] s = { ItemSprite, ItemSprite2 };
-        int[] num = { ItemNum, ItemNum2 };
-        GameController._instance.OpenUIAwardTip(itemNum, s, num);
+        Sprite[] sprites = { ItemSprite, ItemSprite2 };
+        int[] amounts = { ItemNum, ItemNum2 };
+        GameController._instance.OpenUIAwardTip(itemNum, sprites, amounts);
     }
 
     public void LoopAdsButtonState()

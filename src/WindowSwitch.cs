@@ -59,14 +59,14 @@ public class WindowSwitch : MonoBehaviour {
         else
         {
             //动态打开新的窗体
-            GameObject pogl_new = Instantiate(Resources.Load(path)) as GameObject;
-            if (pogl_new != null)
+            GameObject newPanel = Instantiate(Resources.Load(path)) as GameObject;
+            if (newPanel != null)
             {
                 //设置窗体的父节点
                 //将面板显示到最高层级
-                pogl_new.transform.SetParent(parent, false);
-                pogl_new.name = name;
-                pogl_new.transform.SetAsLastSibling();
+                newPanel.transform.SetParent(parent, false);
+                newPanel.name = name;
+                newPanel.transform.SetAsLastSibling();
 
                 if (ctrl is BaseView)
                 {
@@ -74,13 +74,13 @@ public class WindowSwitch : MonoBehaviour {
                 }
                 else
                 {
-                    ctrl = pogl_new.GetComponent<T>();
+                    ctrl = newPanel.GetComponent<T>();
                     if (ctrl == null)
                     {
-                        ctrl = pogl_new.AddComponent<T>();
+                        ctrl = newPanel.AddComponent<T>();
                     }
                 }
-                OpenWindow(pogl_new, openType, isdestory, ctrl);
+                OpenWindow(newPanel, openType, isdestory, ctrl);
 
                 if (ctrl != null)
                 {
@@ -213,15 +213,15 @@ public class WindowSwitch : MonoBehaviour {
         else
         {
             //动态打开新的窗体
-            GameObject pogl_new = Instantiate(Resources.Load(path)) as GameObject;
-            if (pogl_new != null)
+            GameObject newPanel = Instantiate(Resources.Load(path)) as GameObject;
+            if (newPanel != null)
             {
                 //设置窗体的父节点
-                pogl_new.transform.SetParent(parent, false);
+                newPanel.transform.SetParent(parent, false);
                 //设置窗体的名字
-                pogl_new.name = name;
+                newPanel.name = name;
                 //将面板显示到最高层级
-                pogl_new.transform.SetAsLastSibling();
+                newPanel.transform.SetAsLastSibling();
 
                 if (ctrl is BaseView)
                 {
@@ -229,15 +229,15 @@ public class WindowSwitch : MonoBehaviour {
                 }
                 else
                 {
-                    ctrl = pogl_new.GetComponent<T>();
+                    ctrl = newPanel.GetComponent<T>();
                     if (ctrl == null)
                     {
-                        ctrl = pogl_new.AddComponent<T>();
+                        ctrl = newPanel.AddComponent<T>();
                     }
                 }
 
                 //关闭或者打开面板的处理
-                PreOpenWindow(pogl_new, openType, isDestory, ctrl);
+                PreOpenWindow(newPanel, openType, isDestory, ctrl);
 
                 if (ctrl != null)
                 {
@@ -250,11 +250,9 @@ public class WindowSwitch : MonoBehaviour {
 
     public void CloseSomePanel(int count = 2)
     {
-        int a = count;
-
-        while (a > 0 && curPanel != null)
+        while (count > 0 && curPanel != null)
         {
-            a--;
+            count--;
             CloseCurrentWindow();
         }
 
