@@ -1,7 +1,6 @@
 using GracesGames._2DTileMapLevelEditor.Scripts;
 using SimpleJson;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class LoadingLevelPerfabs : MonoBehaviour
 {
